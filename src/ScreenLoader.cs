@@ -4,6 +4,15 @@ using UnityEngine;
 
 public class ScreenLoader : MonoBehaviour
 {
+    /// <summary>
+    /// Scene names for LoadLevel.
+    /// </summary>
+    public static class Level
+    {
+        public const string Intro = "Intro";
+        public const string PlayTrack = "PlayTrack";
+    }
+
     public static void LoadLevel(string name)
     {
         LoadLevel(name, false);

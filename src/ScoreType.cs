@@ -1,0 +1,5 @@
+public enum ScoreType
+{
+	trick,
+	zombie
+}
