@@ -18,6 +18,7 @@ public class Player
     public void Start()
     {
         ResetStatics(typeof(Settings).Assembly);
+        Prime31.WinPhoneAdProxy.WinPhoneAd.removeAd();
         Scenes.Register();
         Engine.Boot("Intro");
         Frames(1);
@@ -147,8 +148,10 @@ public class Player
     {
         var sb = new StringBuilder();
         sb.AppendFormat(Inv, "== {0}  t={1:0.00}s\n", Application.loadedLevelName, Time.timeSinceLevelLoad);
-        foreach (GUIRecord r in GUI.Drawn)
-            sb.AppendFormat(Inv, "  gui {0} \"{1}\"{2} @{3:0},{4:0}\n", r.Kind, string.IsNullOrEmpty(r.Text) ? r.Style : r.Text, r.Selected ? " (selected)" : "", r.Point.x, r.Point.y);
+        // Controls drawn twice a frame show once; those scrolled off the screen don't show.
+        foreach (string line in GUI.Drawn.Where(r => OnScreen(r.Point)).Select(r => string.Format(Inv, "  gui {0} \"{1}\"{2} @{3:0},{4:0}\n",
+            r.Kind, string.IsNullOrEmpty(r.Text) ? r.Style : r.Text, r.Selected ? " (selected)" : "", r.Point.x, r.Point.y)).Distinct())
+            sb.Append(line);
         foreach (Camera cam in Camera.allCameras)
         {
             var seen = new List<string>();
@@ -160,7 +163,7 @@ public class Player
                 if (what == null)
                     continue;
                 Vector3 p = cam.WorldToScreenPoint(rend.transform.position);
-                if (p.x < 0 || p.x > UnityEngine.Screen.width || p.y < 0 || p.y > UnityEngine.Screen.height)
+                if (!OnScreen(p))
                     continue;
                 seen.Add(string.Format(Inv, "{0} @{1:0},{2:0}", what, p.x, p.y));
             }
@@ -179,6 +182,11 @@ public class Player
         return sb.ToString();
     }
 
+    static bool OnScreen(Vector2 p)
+    {
+        return p.x >= 0 && p.x <= UnityEngine.Screen.width && p.y >= 0 && p.y <= UnityEngine.Screen.height;
+    }
+
     static string Describe(GameObject go)
     {
         var text = go.GetComponent<tk2dTextMesh>();
@@ -186,7 +194,7 @@ public class Player
             return string.Format("{0} \"{1}\"", go.name, (text.text ?? string.Empty).Replace("\n", " / "));
         var sprite = go.GetComponent<tk2dBaseSprite>();
         if (sprite != null)
-            return string.Format("{0} [{1}]", go.name, sprite.CurrentSprite);
+            return string.Format("{0} [{1}]", go.name, sprite.CurrentSprite.name);
         return go.GetComponent<SpriteRenderer>() != null ? go.name : null;
     }
 

@@ -15,6 +15,7 @@ public static partial class Scenes
     {
         RegisterMenus();
         RegisterPlay();
+        RegisterResults();
         RegisterEditor();
         RegisterDownload();
     }
@@ -22,6 +23,8 @@ public static partial class Scenes
     static partial void RegisterMenus();
 
     static partial void RegisterPlay();
+
+    static partial void RegisterResults();
 
     static partial void RegisterEditor();
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.IO;
 
 /// <summary>
-/// Track fetched from a server and saved under the custom tracks folder as user_name.txt.
+/// Track fetched from a server and saved under the custom tracks folder as user_name.custom.
 /// </summary>
 public class DownloadTrackAsset : TrackAsset
 {
@@ -19,7 +19,7 @@ public class DownloadTrackAsset : TrackAsset
 
         // Both parts are sanitized so user or track names cannot add folders or invalid
         // characters.
-        customFilePath = string.Format("{0}/{1}_{2}.txt", Settings.Instance.CustomTracksSaveDir, FileNamePart(user), FileNamePart(DisplayName));
+        customFilePath = string.Format("{0}/{1}_{2}.{3}", Settings.Instance.CustomTracksSaveDir, FileNamePart(user), FileNamePart(DisplayName), TrackManager.CustomTrackExt);
     }
 
     private static string FileNamePart(string value)

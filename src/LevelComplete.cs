@@ -81,6 +81,8 @@ public class LevelComplete : MonoBehaviour
 		// The result is recorded on every Start, so reloading this screen records the same score
 		// again.
 		improvedResult = Settings.Instance.RecordScore(Level.CurrentLevel.DisplayName, Scorer.TotalScore, Scorer.NumStars, Scorer.TrackTime);
+		KiiManager.Instance.SaveResult(string.Empty, Level.CurrentLevel.DisplayName, Scorer.TotalScore, Scorer.TrackTime);
+		KiiManager.Instance.GetRank(Level.CurrentLevel.DisplayName, Scorer.TotalScore, Scorer.TrackTime);
 		globalRank.GetComponent<Renderer>().enabled = false;
 		if (!WPIntegration.Instance.IsProUser)
 		{

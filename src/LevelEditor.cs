@@ -317,7 +317,7 @@ public class LevelEditor : MonoBehaviour
 	
 	private void ShareLevel()
 	{
-		
+		KiiManager.Instance.UploadTrack(EditLevelAsset.DisplayName, EditLevelAsset.DataAsString());
 	}
 	
 	/// <summary>

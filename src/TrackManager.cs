@@ -48,10 +48,10 @@ public class TrackManager : MonoBehaviour
 
 		set
 		{
-			if(Settings.Instance.CurrentWorld != value)
+			if(_currentWorld != value)
 			{
 				// Settings are written and the ambience restarted only when the value differs from
-				// the stored world, so reassigning the same world costs nothing.
+				// the current world, so reassigning the same world costs nothing.
 				_currentWorld = value;
 				Settings.Instance.CurrentWorld = value;
 				TrackSelectCam.toolbarInt = value;

@@ -344,7 +344,22 @@ namespace UnityEngine
                 co.waitFor = (Coroutine)current;
         }
 
+        // Objects destroyed while a scene loads (duplicates of kept objects) go before they start.
         static void EndOfFrame()
+        {
+            DestroyDue();
+            if (pendingScene != null)
+            {
+                string name = pendingScene;
+                pendingScene = null;
+                Load(name);
+                DestroyDue();
+            }
+            Input.EndFrame();
+            Time.Advance();
+        }
+
+        static void DestroyDue()
         {
             foreach (var pair in destroyQueue.ToList())
             {
@@ -354,14 +369,6 @@ namespace UnityEngine
                     DestroyNow(pair.Value);
                 }
             }
-            if (pendingScene != null)
-            {
-                string name = pendingScene;
-                pendingScene = null;
-                Load(name);
-            }
-            Input.EndFrame();
-            Time.Advance();
         }
 
         internal static void Destroy(Object obj, float delay)
