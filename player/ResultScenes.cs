@@ -42,7 +42,8 @@ public static partial class Scenes
         foreach (tk2dSprite notice in new[] { lc.newBike, lc.newRider, lc.newTrick })
             notice.gameObject.AddComponent<Animator>();
 
-        // The in-level menu. Menu lets "next" act only while the button's alpha is at most 0.5.
+        // The in-level menu. Menu lets "next" act only while the button's alpha is at most 0.5, so
+        // it is drawn half faded.
         var menu = Obj("menu", null, 0f, 0f).AddComponent<Menu>();
         menu.IsMainMenu = false;
         menu.uiCam = cam;

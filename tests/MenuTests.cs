@@ -71,12 +71,12 @@ public class MenuTests
             Assert.Contains("Label \"1234\"", s);
             Assert.Contains("Texture \"stars3\"", s);
             Assert.Equal(2, Regex.Matches(s, "Toolbar \"locked\"").Count); // worlds 1 and 2
-            Assert.Equal(19, Regex.Matches(s, "Texture \"locked\"").Count); // City 2 opens after City 1
+            Assert.Equal(18, Regex.Matches(s, "Texture \"locked\"").Count); // on screen: all but City 1 and City 2
             Assert.Contains("ad banner", s);
             Assert.StartsWith("== TrackSelect", Tap(g, "\"City 3\""));
-            string top = g.TapOn("\"City 1\"");
-            g.Do("drag 400 200 400 400");
-            Assert.NotEqual(top, g.TapOn("\"City 1\""));
+            string row2 = g.TapOn("\"City 6\"");
+            g.Do("drag 400 200 400 260");
+            Assert.NotEqual(row2, g.TapOn("\"City 6\""));
             Assert.DoesNotContain("ad banner", g.Do("key Escape"));
             Assert.Equal("Intro", Application.loadedLevelName);
             Tap(g, "playBtn");
@@ -188,7 +188,18 @@ public class MenuTests
             Assert.DoesNotContain("music ", s);
             Assert.Equal(1, Settings.Instance.SelectedBikeSkin);
             Assert.Equal(24, TrackManager.GetTrackAssetsForWorld(0).Length);
-            Assert.Contains("musicBtn [musicOff]", Tap(g, "\"backBtn\"", "optionsBtn"));
+            Assert.Contains("musicBtn [musicOff]", Tap(g, "optionsBtn"));
+        }
+    }
+
+    [Fact]
+    public void AWorldPickedOnAnEarlierRunCanBePickedAgain()
+    {
+        using (var g = new Game(completedTracks: 21))
+        {
+            Tap(g.Start(), "playBtn", "parkWorld");
+            Tap(g.Start(), "playBtn");
+            Assert.Contains("\"Park 1\"", Tap(g, "parkWorld"));
         }
     }
 

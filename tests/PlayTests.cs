@@ -1,0 +1,142 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs 4, 5 and 15 (PlayTrack) and the rules they rest on. `place` stands in for the
+/// bike's motion: on the default track the ground is at y 0 (the bike stands on it with the frame
+/// at y 1), the zombie at x 30, fire from 50 to 60, the gascan at 190.</summary>
+public class PlayTests
+{
+    // The default track, loaded straight after the menu, its bike on the ground at x 5.
+    static Game Play(int tricksPerformed = 0, int completedTracks = 0)
+    {
+        var g = new Game(completedTracks: completedTracks);
+        Settings.Instance.TricksPerformed = tricksPerformed;
+        Settings.Instance.Write();
+        g.Start();
+        Application.LoadLevel("PlayTrack");
+        g.Do("wait 0.1", "place frame 5 1", "wait 0.1");
+        return g;
+    }
+
+    // Turns the bike through the angles in the air, then lands it upright.
+    static string Air(Game g, params float[] angles)
+    {
+        foreach (float a in angles)
+            g.Do(FormattableString.Invariant($"place frame 10 6 {a}"));
+        return g.Do("place frame 12 1 0", "wait 0.1");
+    }
+
+    [Fact]
+    public void PickATrackKillTheZombieAndReachTheGascan()
+    {
+        using (var g = new Game().Start())
+        {
+            g.Do(g.TapOn("playBtn"));
+            g.Do(g.TapOn("\"City 1\""), "wait 2.5", "place frame 5 1");
+            Assert.Contains("time \"0.00\"", g.Do("wait 0.1"));
+            Assert.DoesNotContain("time \"0.00\"", g.Do("key D"));
+            Assert.Contains("Zombie Kill / 1000", g.Do("place frame 16 1"));
+            Assert.Contains("gascan", g.Do("place frame 32 1", "wait 0.5"));
+            Assert.Contains("== LevelComplete", g.Do("wait 3"));
+        }
+    }
+
+    [Fact]
+    public void ToolbarOpensMutesChangesTheBikeAndGoesBack()
+    {
+        using (var g = Play(completedTracks: 9))
+        {
+            g.Do(g.TapOn("gripper"), "wait 0.5");
+            Assert.Contains("sound [soundOff]", g.Do(g.TapOn("sound [")));
+            Assert.True(Settings.Instance.SoundMuted);
+            Assert.Contains("frame [trialbikeframe]", g.Do(g.TapOn("skinBike"), "wait 0.1"));
+            Assert.Contains("reset [reset]", g.Player.Screen());
+            Assert.DoesNotContain("edit [edit]", g.Player.Screen());
+            Assert.Contains("== TrackSelect", g.Do(g.TapOn("back [back]")));
+        }
+    }
+
+    [Fact]
+    public void OriginStartsTheLevelMusicAndTheGascanFadesItOut()
+    {
+        using (var g = new Game().Start())
+        {
+            g.Do(g.TapOn("playBtn"));
+            string screen = g.Do(g.TapOn("\"City 1\""), "wait 2.5");
+            Assert.DoesNotContain(MusicManager.Instance.audioTracks[0].name, screen);
+            Assert.Contains("(volume 1.0)", screen);
+            Assert.Contains("(volume 0.", g.Do("place frame 32 1", "wait 0.3"));
+            Assert.DoesNotContain("  music", g.Do("wait 1"));
+        }
+    }
+
+    [Fact]
+    public void FlipsScoreOnLandingByDirection()
+    {
+        using (var g = Play())
+        {
+            Assert.Contains("1x Backflip! / 150", Air(g, 0, 90, 180, 270, 330));
+            Assert.Contains("1x Frontflip! / 150", Air(g, 0, 330, 240, 150, 60));
+            Assert.Equal(300, Scorer.TrickScore);
+        }
+    }
+
+    [Fact]
+    public void LockedTricksAreRefusedAndLandingMidTrickKills()
+    {
+        using (var g = Play(tricksPerformed: 1))
+        {
+            string red = g.TapOn("trickRed"), green = g.TapOn("trickGreen"), blue = g.TapOn("trickBlue");
+            g.Do("place frame 10 6", "wait 0.1", red, green, blue);
+            Assert.False(Utils.Rider.performingTrick);
+            Assert.Contains("Lazy Boy! / 300", g.Do("wait 0.5", blue, green, red));
+            Assert.True(Settings.Instance.TrickJustUnlocked);
+            g.Do("place frame 12 1 0", "wait 0.1");
+            Assert.True(Utils.Rider.IsDead);
+            Assert.Contains("== TrackSelect", g.Do("key Escape"));
+        }
+    }
+
+    [Fact]
+    public void FireKillsAfterOneAndAHalfSecondsOnIt()
+    {
+        using (var g = Play())
+        {
+            g.Do("place frame 55 1", "wait 1", "place frame 55 6", "place frame 55 1", "wait 1.4");
+            Assert.False(Utils.Rider.IsDead);
+            g.Do("wait 0.2");
+            Assert.True(Utils.Rider.IsDead);
+        }
+    }
+
+    [Fact]
+    public void ZombiesScoreOnceByContactOrByAHeadBurstDuringATrick()
+    {
+        using (var g = Play(tricksPerformed: 2))
+        {
+            Assert.Contains("zombies \"0\"", g.Do("place frame 30 1", "wait 0.1", "place frame 25 6", "place frame 30 1", "wait 0.1"));
+            Assert.Equal(1000, Scorer.ZombieScore);
+        }
+        using (var g = Play(tricksPerformed: 2))
+        {
+            g.Do("place frame 30 6", "wait 0.1", g.TapOn("trickRed"), g.TapOn("trickGreen"), g.TapOn("trickBlue"));
+            Assert.Equal(1000, Scorer.ZombieScore);
+            Assert.DoesNotContain("zhead", g.Player.Screen());
+        }
+    }
+
+    [Fact]
+    public void TheGascanStopsTheClockAndTheBikeThenEndsTheLevel()
+    {
+        using (var g = Play())
+        {
+            g.Do("hold D", "wait 0.5", "place frame 190 1", "wait 0.1");
+            float time = Scorer.TrackTime;
+            Assert.True(time > 0.5f && Utils.Bike.Stopped);
+            Assert.Contains("== PlayTrack", g.Do("wait 1"));
+            Assert.Equal(time, Scorer.TrackTime);
+            Assert.Contains("== LevelComplete", g.Do("wait 2"));
+        }
+    }
+}
