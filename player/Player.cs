@@ -148,10 +148,13 @@ public class Player
     {
         var sb = new StringBuilder();
         sb.AppendFormat(Inv, "== {0}  t={1:0.00}s\n", Application.loadedLevelName, Time.timeSinceLevelLoad);
-        // Controls drawn twice a frame show once; those scrolled off the screen don't show.
-        foreach (string line in GUI.Drawn.Where(r => OnScreen(r.Point)).Select(r => string.Format(Inv, "  gui {0} \"{1}\"{2} @{3:0},{4:0}\n",
-            r.Kind, string.IsNullOrEmpty(r.Text) ? r.Style : r.Text, r.Selected ? " (selected)" : "", r.Point.x, r.Point.y)).Distinct())
-            sb.Append(line);
+        // Controls drawn twice a frame show once, those at one point on one line, and those
+        // scrolled off the screen not at all.
+        foreach (var at in GUI.Drawn.Where(r => OnScreen(r.Point)).GroupBy(r => string.Format(Inv, "@{0:0},{1:0}", r.Point.x, r.Point.y)))
+        {
+            sb.AppendFormat("  gui {0} {1}\n", string.Join(" + ", at.Select(r => string.Format("{0} \"{1}\"{2}",
+                r.Kind, string.IsNullOrEmpty(r.Text) ? r.Style : r.Text, r.Selected ? " (selected)" : "")).Distinct()), at.Key);
+        }
         foreach (Camera cam in Camera.allCameras)
         {
             var seen = new List<string>();
