@@ -18,7 +18,8 @@ public static partial class Scenes
     static void BuildEditor()
     {
         Prefabs.AddResources();
-        // The editor camera sees 16 units up and down, so the new track (-10..10) is in view.
+        // The editor camera sees 16 units from bottom to top (30 px a unit), so the new track
+        // (-10..10) is all in view.
         Camera main = Cam("EditorCam", 0f, 0f, 8f, "MainCamera");
         Camera bgCam = Cam("BackgroundCam", BgX, 0f);
         Cam("UICam", UiX, 0f, tag: "UICam");

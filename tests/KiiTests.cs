@@ -28,6 +28,20 @@ public class KiiTests
     }
 
     [Fact]
+    public void ATrackSavedAndSharedInTheEditorIsListedForDownload()
+    {
+        using (var g = new Game().Start())
+        {
+            g.Do(g.TapOn("createBtn"), "wait 0.1");
+            g.Do(g.TapOn("save ["));
+            g.Do("type Hill", g.TapOn("\"Save\""));
+            g.Do(g.TapOn("share ["));
+            Application.LoadLevel("TrackDownload");
+            Assert.Contains("Button \"Hill\"", g.Do("wait 0.1"));
+        }
+    }
+
+    [Fact]
     public void AResultBeatenByTwoEarlierOnesShowsThirdPlace()
     {
         using (var g = new Game())
