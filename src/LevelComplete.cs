@@ -168,7 +168,7 @@ public class LevelComplete : MonoBehaviour
 		}
 		// The rank shown is one more than the stored value; resetting it to -1 makes the text
 		// update only once per value.
-		if (rank > 0)
+		if (rank >= 0)
 		{
 			globalRank.GetComponent<Renderer>().enabled = true;
 			string text = (rank + 1).ToString();
