@@ -242,7 +242,7 @@ public static class Prefabs
         GameObject t = Scenes.Obj("terrain", null, 0, 0);
         var terrain = With<Terrain>(t, "glassCrack");
         terrain.wheelsMtl = new PhysicsMaterial2D("wheels");
-        terrain.crackedGlass = new Material("crackedGlass");
+        terrain.crackedGlass = new Material { name = "crackedGlass" };
         terrain.brokenGlass = Scenes.Clip("brokenGlass");
         return Done(t);
     }
@@ -257,12 +257,12 @@ public static class Prefabs
     /// <summary>Steel terrain, one per world (city, park, space, custom).</summary>
     public static Material[] SteelMaterials()
     {
-        return new[] { "City", "Park", "Space", "Custom" }.Select(w => new Material("steel" + w)).ToArray();
+        return new[] { "City", "Park", "Space", "Custom" }.Select(w => new Material { name = "steel" + w }).ToArray();
     }
 
     public static Material GlassMaterial()
     {
-        return new Material("glass");
+        return new Material { name = "glass" };
     }
 
     /// <summary>The background art of the city, park and space worlds.</summary>

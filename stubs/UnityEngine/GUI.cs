@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         static partial void BeginGUI()
         {
-            Animator.DropStalled();
             GUI.Begin();
         }
     }

@@ -85,13 +85,6 @@ namespace UnityEngine
             Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
             return new Ray(origin, transform.rotation * Vector3.forward);
         }
-
-        /// <summary>For the printout: whether a world point falls inside the camera's view (in x, y).</summary>
-        public bool InView(Vector3 world)
-        {
-            Vector3 s = WorldToScreenPoint(world);
-            return s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height;
-        }
     }
 
     public class Renderer : Component
@@ -102,12 +95,6 @@ namespace UnityEngine
         private Material _material;
 
         public Material material
-        {
-            get { return _material; }
-            set { _material = value; }
-        }
-
-        public Material sharedMaterial
         {
             get { return _material; }
             set { _material = value; }
@@ -186,37 +173,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Texture mainTexture;
-
-        public Material()
-        {
-        }
-
-        public Material(string name)
-        {
-            this.name = name;
-        }
     }
 
     public class Texture : Object
     {
-        public int width;
-        public int height;
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
-
-        /// <summary>Host: a named blank placeholder.</summary>
-        public Texture2D(string name, int width, int height) : this(width, height)
-        {
-            this.name = name;
-        }
     }
 
     public class TextAsset : Object
@@ -258,7 +218,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         private bool _playing;
 
         public bool isPlaying
@@ -278,44 +237,28 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps the parameters the scripts set. The host can hang animation events on a
-    /// parameter value: when a script changes the parameter to that value (or sets a trigger),
-    /// the named method is sent to the animator's object after a delay. Events pending on an
-    /// animator that is disabled, inactive or destroyed are dropped.</summary>
+    /// parameter value: when a script changes the parameter to that value, the named method is
+    /// sent to the animator's object after a delay, while the animator is enabled.</summary>
     public class Animator : Behaviour
     {
         // Lists rather than dictionaries: Instantiate gives a copy its own lists.
         private List<KeyValuePair<string, object>> parameters = new List<KeyValuePair<string, object>>();
         private List<AnimationEvent> events = new List<AnimationEvent>();
-        private List<PendingEvent> pending = new List<PendingEvent>();
-
-        static readonly List<Animator> waiting = new List<Animator>();
+        private List<AnimationEvent> pending = new List<AnimationEvent>();
 
         sealed class AnimationEvent
         {
             public string parameter;
             public object value;
             public float delay;
-            public string method;
-            public object arg;
-        }
-
-        struct PendingEvent
-        {
             public float due;
             public string method;
             public object arg;
         }
 
-        /// <summary>Parameters set so far, in the order first set, for the printout.</summary>
-        public IEnumerable<KeyValuePair<string, object>> Parameters
-        {
-            get { return parameters.ToList(); }
-        }
-
         /// <summary>Host: when a script changes <paramref name="parameter"/> to
-        /// <paramref name="value"/> (for a trigger: sets it; value null or true), send
-        /// <paramref name="method"/> with <paramref name="arg"/> to this object
-        /// <paramref name="delay"/> seconds later.</summary>
+        /// <paramref name="value"/>, send <paramref name="method"/> with <paramref name="arg"/> to
+        /// this object <paramref name="delay"/> seconds later.</summary>
         public void AddEvent(string parameter, object value, float delay, string method, object arg = null)
         {
             events.Add(new AnimationEvent { parameter = parameter, value = value, delay = delay, method = method, arg = arg });
@@ -323,13 +266,13 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value)
         {
-            Set(name, value, false);
+            Set(name, value, 0);
         }
 
         public int GetInteger(string name)
         {
-            object v = Get(name);
-            return v == null ? 0 : Convert.ToInt32(v);
+            int i = parameters.FindIndex(p => p.Key == name);
+            return i < 0 ? 0 : (int)parameters[i].Value;
         }
 
         public void SetBool(string name, bool value)
@@ -337,101 +280,26 @@ namespace UnityEngine
             Set(name, value, false);
         }
 
-        public bool GetBool(string name)
-        {
-            object v = Get(name);
-            return v != null && Convert.ToBoolean(v);
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            Set(name, value, false);
-        }
-
-        public float GetFloat(string name)
-        {
-            object v = Get(name);
-            return v == null ? 0f : Convert.ToSingle(v);
-        }
-
-        public void SetTrigger(string name)
-        {
-            Set(name, true, true);
-        }
-
-        object Get(string name)
+        void Set(string name, object value, object unset)
         {
             int i = parameters.FindIndex(p => p.Key == name);
-            return i < 0 ? null : parameters[i].Value;
-        }
-
-        void Set(string name, object value, bool trigger)
-        {
-            object old = Get(name);
-            bool changed = old == null ? !IsDefault(value) : !old.Equals(value);
-            int i = parameters.FindIndex(p => p.Key == name);
-            var entry = new KeyValuePair<string, object>(name, value);
-            if (i < 0)
-                parameters.Add(entry);
-            else
-                parameters[i] = entry;
-            if (!(changed || trigger) || !isActiveAndEnabled)
+            object old = i < 0 ? unset : parameters[i].Value;
+            if (i >= 0)
+                parameters.RemoveAt(i);
+            parameters.Add(new KeyValuePair<string, object>(name, value));
+            if (old.Equals(value) || !isActiveAndEnabled)
                 return;
-            foreach (AnimationEvent e in events)
-            {
-                if (e.parameter != name || !Matches(e.value, value, trigger))
-                    continue;
-                pending.Add(new PendingEvent { due = Time.time + e.delay, method = e.method, arg = e.arg });
-                if (!waiting.Contains(this))
-                    waiting.Add(this);
-            }
-        }
-
-        static bool IsDefault(object value)
-        {
-            return Convert.ToDouble(value) == 0.0;
-        }
-
-        static bool Matches(object wanted, object value, bool trigger)
-        {
-            if (trigger && (wanted == null || Equals(wanted, true)))
-                return true;
-            if (wanted == null)
-                return false;
-            try
-            {
-                return Convert.ToDouble(wanted) == Convert.ToDouble(value);
-            }
-            catch (Exception e) when (e is InvalidCastException || e is FormatException)
-            {
-                return false;
-            }
+            foreach (AnimationEvent e in events.Where(e => e.parameter == name && e.value.Equals(value)))
+                pending.Add(new AnimationEvent { due = Time.time + e.delay, method = e.method, arg = e.arg });
         }
 
         internal override void EngineTick()
         {
-            if (pending.Count == 0)
-                return;
-            List<PendingEvent> due = pending.Where(p => Time.time >= p.due - 1e-4f).ToList();
-            pending.RemoveAll(p => Time.time >= p.due - 1e-4f);
-            foreach (PendingEvent p in due)
+            foreach (AnimationEvent p in pending.Where(p => Time.time >= p.due - 1e-4f).ToList())
             {
-                if (destroyed || !isActiveAndEnabled)
-                    return;
-                Engine.SendMessage(gameObject, p.method, p.arg);
-            }
-        }
-
-        // Once a frame (before OnGUI): drops the pending events of animators that were disabled,
-        // deactivated or destroyed.
-        internal static void DropStalled()
-        {
-            foreach (Animator a in waiting.ToList())
-            {
-                if (a.destroyed || a.gameObject.destroyed || !a.isActiveAndEnabled)
-                    a.pending.Clear();
-                if (a.pending.Count == 0)
-                    waiting.Remove(a);
+                pending.Remove(p);
+                if (!destroyed && isActiveAndEnabled)
+                    Engine.SendMessage(gameObject, p.method, p.arg);
             }
         }
     }

@@ -33,27 +33,9 @@ public class tk2dBaseSprite : MonoBehaviour
     /// <summary>The sprite shown. The scene builder sets the initial one.</summary>
     public string spriteName = string.Empty;
 
-    private tk2dSpriteCollectionData _collection;
-    private Color _color = Color.white;
-    private Vector3 _scale = Vector3.one;
-
-    public tk2dSpriteCollectionData Collection
-    {
-        get { return _collection; }
-        set { _collection = value; }
-    }
-
-    public Color color
-    {
-        get { return _color; }
-        set { _color = value; }
-    }
-
-    public Vector3 scale
-    {
-        get { return _scale; }
-        set { _scale = value; }
-    }
+    public tk2dSpriteCollectionData Collection { get; set; }
+    public Color color { get; set; } = Color.white;
+    public Vector3 scale { get; set; } = Vector3.one;
 
     public tk2dSpriteDefinition CurrentSprite
     {
@@ -72,7 +54,7 @@ public class tk2dBaseSprite : MonoBehaviour
 
     public void SetSprite(tk2dSpriteCollectionData newCollection, string name)
     {
-        _collection = newCollection;
+        Collection = newCollection;
         SetSprite(name);
     }
 }
@@ -101,10 +83,6 @@ public class tk2dTextMesh : MonoBehaviour
     public const float LineHeight = 1f;
 
     private string _text = string.Empty;
-    private Color _color = Color.white;
-    private Vector3 _scale = Vector3.one;
-    private tk2dFontData _font;
-    private int _wordWrapWidth;
 
     public string text
     {
@@ -112,30 +90,12 @@ public class tk2dTextMesh : MonoBehaviour
         set { _text = value ?? string.Empty; }
     }
 
-    public Color color
-    {
-        get { return _color; }
-        set { _color = value; }
-    }
-
-    public Vector3 scale
-    {
-        get { return _scale; }
-        set { _scale = value; }
-    }
-
-    public tk2dFontData font
-    {
-        get { return _font; }
-        set { _font = value; }
-    }
+    public Color color { get; set; } = Color.white;
+    public Vector3 scale { get; set; } = Vector3.one;
+    public tk2dFontData font { get; set; }
 
     /// <summary>Lines wrap past this width (mesh units); 0 for no wrapping.</summary>
-    public int wordWrapWidth
-    {
-        get { return _wordWrapWidth; }
-        set { _wordWrapWidth = value; }
-    }
+    public int wordWrapWidth { get; set; }
 
     /// <summary>An estimate of the text's size: CharWidth per character, lines broken at
     /// newlines and, word by word, at wordWrapWidth; LineHeight per line; times scale. Centred on
@@ -146,15 +106,15 @@ public class tk2dTextMesh : MonoBehaviour
         int widest = 0;
         foreach (int n in lines)
             widest = Math.Max(widest, n);
-        float w = widest * CharWidth * Mathf.Abs(_scale.x);
-        float h = lines.Count * LineHeight * Mathf.Abs(_scale.y);
+        float w = widest * CharWidth * Mathf.Abs(scale.x);
+        float h = lines.Count * LineHeight * Mathf.Abs(scale.y);
         return new Bounds(Vector3.zero, new Vector3(w, h, 0f));
     }
 
     // Characters on each line after wrapping.
     List<int> LineLengths(string str)
     {
-        int maxChars = _wordWrapWidth > 0 ? Math.Max(1, (int)(_wordWrapWidth / CharWidth)) : int.MaxValue;
+        int maxChars = wordWrapWidth > 0 ? Math.Max(1, (int)(wordWrapWidth / CharWidth)) : int.MaxValue;
         var result = new List<int>();
         foreach (string line in str.Split('\n'))
         {
@@ -187,33 +147,17 @@ public class tk2dTextMesh : MonoBehaviour
 [RequireComponent(typeof(Camera))]
 public class tk2dCamera : MonoBehaviour
 {
-    private float _zoomFactor = 1f;
-
-    public float ZoomFactor
-    {
-        get { return _zoomFactor; }
-        set { _zoomFactor = value; }
-    }
+    public float ZoomFactor { get; set; } = 1f;
 }
 
 /// <summary>Keeps whether the sprite animation is playing.</summary>
 [RequireComponent(typeof(MeshRenderer))]
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-    private bool _playing;
-
-    public bool IsPlaying
-    {
-        get { return _playing; }
-    }
+    public bool IsPlaying { get; private set; }
 
     public void Play()
     {
-        _playing = true;
-    }
-
-    public void Stop()
-    {
-        _playing = false;
+        IsPlaying = true;
     }
 }
