@@ -96,6 +96,10 @@ public class Player
         {
             return "not a number: " + line;
         }
+        catch (ArgumentException)
+        {
+            return "no such key: " + line;
+        }
         return "unknown command: " + a[0];
     }
 

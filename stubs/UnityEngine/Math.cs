@@ -26,24 +26,10 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-        public static Vector2 one => new Vector2(1f, 1f);
         public static Vector2 up => new Vector2(0f, 1f);
-        public static Vector2 down => new Vector2(0f, -1f);
-        public static Vector2 left => new Vector2(-1f, 0f);
-        public static Vector2 right => new Vector2(1f, 0f);
 
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
-
-        public Vector2 normalized
-        {
-            get
-            {
-                Vector2 v = this;
-                v.Normalize();
-                return v;
-            }
-        }
 
         public void Normalize()
         {
@@ -61,21 +47,11 @@ namespace UnityEngine
         }
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-        public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
         // Approximate, like the engine: equal when the squared distance is below 1e-10.
@@ -86,8 +62,6 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
         public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
-        public override bool Equals(object obj) => obj is Vector2 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y);
 
         public override string ToString() => ToString(null);
 
@@ -120,11 +94,8 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
-        public static Vector3 down => new Vector3(0f, -1f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 back => new Vector3(0f, 0f, -1f);
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -156,7 +127,6 @@ namespace UnityEngine
             }
         }
 
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
         public static Vector3 Cross(Vector3 a, Vector3 b)
@@ -166,20 +136,9 @@ namespace UnityEngine
 
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
-
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
         {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
-        }
-
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         }
 
         // Critically damped spring toward target; never overshoots it.
@@ -216,17 +175,13 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
         public bool Equals(Vector3 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
-        public override bool Equals(object obj) => obj is Vector3 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
 
         public override string ToString() => ToString(null);
 
@@ -236,7 +191,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Vector4 : IEquatable<Vector4>
+    public struct Vector4
     {
         public float x;
         public float y;
@@ -249,25 +204,6 @@ namespace UnityEngine
             this.y = y;
             this.z = z;
             this.w = w;
-        }
-
-        public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-
-        public static bool operator ==(Vector4 a, Vector4 b)
-        {
-            float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z, dw = a.w - b.w;
-            return dx * dx + dy * dy + dz * dz + dw * dw < 1e-10f;
-        }
-
-        public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
-
-        public bool Equals(Vector4 other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Vector4 v && Equals(v);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString()
-        {
-            return "(" + MathFormat.F(x, null) + ", " + MathFormat.F(y, null) + ", " + MathFormat.F(z, null) + ", " + MathFormat.F(w, null) + ")";
         }
     }
 
@@ -346,10 +282,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap360(ex), Wrap360(ey), Wrap360(ez));
             }
-            set
-            {
-                this = Euler(value);
-            }
         }
 
         private static float Wrap360(double radians)
@@ -377,8 +309,6 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -396,21 +326,11 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Quaternion q && Equals(q);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString()
-        {
-            return "(" + MathFormat.F(x, null) + ", " + MathFormat.F(y, null) + ", " + MathFormat.F(z, null) + ", " + MathFormat.F(w, null) + ")";
-        }
     }
 
     // Fields are mRC: row R, column C. Points are column vectors (M * p).
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         public float m00, m01, m02, m03;
         public float m10, m11, m12, m13;
@@ -507,22 +427,6 @@ namespace UnityEngine
             return new Vector3(rx, ry, rz);
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(
-                m00 * p.x + m01 * p.y + m02 * p.z + m03,
-                m10 * p.x + m11 * p.y + m12 * p.z + m13,
-                m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         // Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.
         public Matrix4x4 inverse
         {
@@ -587,88 +491,17 @@ namespace UnityEngine
                 return m;
             }
         }
-
-        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++)
-                {
-                    float sum = 0f;
-                    for (int k = 0; k < 4; k++)
-                    {
-                        sum += a[r, k] * b[k, c];
-                    }
-                    m[r, c] = sum;
-                }
-            }
-            return m;
-        }
-
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-        {
-            return new Vector4(
-                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-        }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
-
-        public bool Equals(Matrix4x4 other)
-        {
-            for (int i = 0; i < 16; i++)
-            {
-                if (!this[i / 4, i % 4].Equals(other[i / 4, i % 4]))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        public override bool Equals(object obj) => obj is Matrix4x4 m && Equals(m);
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(HashCode.Combine(m00, m01, m02, m03), HashCode.Combine(m10, m11, m12, m13),
-                HashCode.Combine(m20, m21, m22, m23), HashCode.Combine(m30, m31, m32, m33));
-        }
-
-        public override string ToString()
-        {
-            var sb = new System.Text.StringBuilder();
-            for (int r = 0; r < 4; r++)
-            {
-                for (int c = 0; c < 4; c++)
-                {
-                    sb.Append(this[r, c].ToString("F5", CultureInfo.InvariantCulture));
-                    sb.Append(c < 3 ? "\t" : "\n");
-                }
-            }
-            return sb.ToString();
-        }
     }
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
-        public static readonly float Epsilon = float.Epsilon;
 
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
         public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float value) => a == b ? 0f : Clamp01((value - a) / (b - a));
 
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
@@ -677,44 +510,10 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
 
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Cos(float f) => (float)Math.Cos(f);
-        public static float Tan(float f) => (float)Math.Tan(f);
-        public static float Asin(float f) => (float)Math.Asin(f);
-        public static float Acos(float f) => (float)Math.Acos(f);
-        public static float Atan(float f) => (float)Math.Atan(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-
-        public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
-        public static float Round(float f) => (float)Math.Round(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        // Halves round to the even neighbour, as Math.Round does by default.
-        public static int RoundToInt(float f) => (int)Math.Round(f);
-
-        public static bool Approximately(float a, float b)
-        {
-            float tolerance = Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-            return Math.Abs(b - a) < tolerance;
-        }
-
-        public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Math.Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Sign(target - current) * maxDelta;
-        }
     }
 
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         private float _x;
         private float _y;
@@ -729,44 +528,19 @@ namespace UnityEngine
             _height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
-        }
+        public float x { get => _x; }
+        public float y { get => _y; }
+        public float width { get => _width; }
+        public float height { get => _height; }
 
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-        {
-            return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-        }
-
-        public float x { get => _x; set => _x = value; }
-        public float y { get => _y; set => _y = value; }
-        public float width { get => _width; set => _width = value; }
-        public float height { get => _height; set => _height = value; }
-
-        // Setting a min edge keeps the opposite edge in place.
-        public float xMin { get => _x; set { float max = xMax; _x = value; _width = max - value; } }
-        public float yMin { get => _y; set { float max = yMax; _y = value; _height = max - value; } }
-        public float xMax { get => _x + _width; set => _width = value - _x; }
-        public float yMax { get => _y + _height; set => _height = value - _y; }
-
-        public Vector2 position
-        {
-            get => new Vector2(_x, _y);
-            set { _x = value.x; _y = value.y; }
-        }
-
-        public Vector2 size
-        {
-            get => new Vector2(_width, _height);
-            set { _width = value.x; _height = value.y; }
-        }
+        public float xMin { get => _x; }
+        public float yMin { get => _y; }
+        public float xMax { get => _x + _width; }
+        public float yMax { get => _y + _height; }
 
         public Vector2 center
         {
             get => new Vector2(_x + _width * 0.5f, _y + _height * 0.5f);
-            set { _x = value.x - _width * 0.5f; _y = value.y - _height * 0.5f; }
         }
 
         public bool Contains(Vector2 point)
@@ -774,30 +548,6 @@ namespace UnityEngine
             float x0 = Math.Min(xMin, xMax), x1 = Math.Max(xMin, xMax);
             float y0 = Math.Min(yMin, yMax), y1 = Math.Max(yMin, yMax);
             return point.x >= x0 && point.x < x1 && point.y >= y0 && point.y < y1;
-        }
-
-        public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-        }
-
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
-
-        public bool Equals(Rect other)
-        {
-            return _x.Equals(other._x) && _y.Equals(other._y) && _width.Equals(other._width) && _height.Equals(other._height);
-        }
-
-        public override bool Equals(object obj) => obj is Rect r && Equals(r);
-        public override int GetHashCode() => HashCode.Combine(_x, _y, _width, _height);
-
-        public override string ToString()
-        {
-            return "(x:" + MathFormat.F(_x, "F2") + ", y:" + MathFormat.F(_y, "F2") + ", width:" + MathFormat.F(_width, "F2")
-                + ", height:" + MathFormat.F(_height, "F2") + ")";
         }
     }
 
@@ -808,10 +558,6 @@ namespace UnityEngine
         public int top;
         public int bottom;
 
-        public RectOffset()
-        {
-        }
-
         public RectOffset(int left, int right, int top, int bottom)
         {
             this.left = left;
@@ -819,27 +565,9 @@ namespace UnityEngine
             this.top = top;
             this.bottom = bottom;
         }
-
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
-
-        public Rect Add(Rect rect)
-        {
-            return new Rect(rect.x - left, rect.y - top, rect.width + horizontal, rect.height + vertical);
-        }
-
-        public Rect Remove(Rect rect)
-        {
-            return new Rect(rect.x + left, rect.y + top, rect.width - horizontal, rect.height - vertical);
-        }
-
-        public override string ToString()
-        {
-            return "RectOffset (l:" + left + " r:" + right + " t:" + top + " b:" + bottom + ")";
-        }
     }
 
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -854,52 +582,11 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1f)
-        {
-        }
-
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
         public static Color green => new Color(0f, 1f, 0f, 1f);
         public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static Color grey => gray;
-        public static Color cyan => new Color(0f, 1f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f, 1f);
-
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
-        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-        public static Color operator *(Color x, float f) => new Color(x.r * f, x.g * f, x.b * f, x.a * f);
-        public static Color operator *(float f, Color x) => x * f;
-        public static Color operator /(Color x, float f) => new Color(x.r / f, x.g / f, x.b / f, x.a / f);
-
-        public static bool operator ==(Color x, Color y)
-        {
-            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
-            return dr * dr + dg * dg + db * db + da * da < 1e-10f;
-        }
-
-        public static bool operator !=(Color x, Color y) => !(x == y);
-
-        public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
-        public override bool Equals(object obj) => obj is Color c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-        public override string ToString()
-        {
-            return "RGBA(" + MathFormat.F(r, "F3") + ", " + MathFormat.F(g, "F3") + ", " + MathFormat.F(b, "F3") + ", "
-                + MathFormat.F(a, "F3") + ")";
-        }
     }
 
     public struct Ray
@@ -913,18 +600,11 @@ namespace UnityEngine
             _direction = direction.normalized;
         }
 
-        public Vector3 origin { get => _origin; set => _origin = value; }
-        public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-
-        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
-
-        public override string ToString()
-        {
-            return "Origin: " + _origin + ", Dir: " + _direction;
-        }
+        public Vector3 origin { get => _origin; }
+        public Vector3 direction { get => _direction; }
     }
 
-    public struct Bounds : IEquatable<Bounds>
+    public struct Bounds
     {
         private Vector3 _center;
         private Vector3 _extents;
@@ -935,24 +615,16 @@ namespace UnityEngine
             _extents = size * 0.5f;
         }
 
-        public Vector3 center { get => _center; set => _center = value; }
-        public Vector3 extents { get => _extents; set => _extents = value; }
-        public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
-        public Vector3 min { get => _center - _extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => _center + _extents; set => SetMinMax(min, value); }
+        public Vector3 center { get => _center; }
+        public Vector3 extents { get => _extents; }
+        public Vector3 size { get => _extents * 2f; }
+        public Vector3 min { get => _center - _extents; }
+        public Vector3 max { get => _center + _extents; }
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
             _extents = (max - min) * 0.5f;
             _center = min + _extents;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x
-                && point.y >= lo.y && point.y <= hi.y
-                && point.z >= lo.z && point.z <= hi.z;
         }
 
         public void Encapsulate(Vector3 point)
@@ -961,25 +633,6 @@ namespace UnityEngine
             SetMinMax(
                 new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z)),
                 new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z)));
-        }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        public void Expand(float amount)
-        {
-            _extents += new Vector3(amount, amount, amount) * 0.5f;
-        }
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 aLo = min, aHi = max, bLo = other.min, bHi = other.max;
-            return aLo.x <= bHi.x && aHi.x >= bLo.x
-                && aLo.y <= bHi.y && aHi.y >= bLo.y
-                && aLo.z <= bHi.z && aHi.z >= bLo.z;
         }
 
         public bool IntersectRay(Ray ray)
@@ -1026,18 +679,6 @@ namespace UnityEngine
             distance = (float)tNear;
             return true;
         }
-
-        public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-
-        public bool Equals(Bounds other) => _center.Equals(other._center) && _extents.Equals(other._extents);
-        public override bool Equals(object obj) => obj is Bounds b && Equals(b);
-        public override int GetHashCode() => HashCode.Combine(_center, _extents);
-
-        public override string ToString()
-        {
-            return "Center: " + _center + ", Extents: " + _extents;
-        }
     }
 
     // Deterministic: seeded with 0 at start-up; InitState reseeds.
@@ -1052,12 +693,6 @@ namespace UnityEngine
 
         // In [0, 1).
         public static float value => (float)_rng.NextDouble();
-
-        // Both ends inclusive (up to float rounding).
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * (float)_rng.NextDouble();
-        }
 
         // Upper bound exclusive. An empty range gives min; a reversed one gives (max, min].
         public static int Range(int min, int max)
@@ -1077,45 +712,21 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
+        Moved = 1
     }
 
     public struct Touch
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public float deltaTime;
         public int tapCount;
         public TouchPhase phase;
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        RightAlt = 307,
-        LeftAlt = 308,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        A = 97,
+        D = 100
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public bool isKinematic { get; set; }
         public bool fixedAngle { get; set; }
-        public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
 
         internal bool sleeping;
@@ -76,13 +75,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
-
-        public PhysicsMaterial2D()
-        {
-        }
-
         public PhysicsMaterial2D(string name)
         {
             this.name = name;
@@ -199,13 +191,6 @@ namespace UnityEngine
     {
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
 
-        /// <summary>The older name of offset.</summary>
-        public Vector2 center
-        {
-            get { return offset; }
-            set { offset = value; }
-        }
-
         internal override Shape2D WorldShape()
         {
             float hx = size.x / 2f, hy = size.y / 2f;
@@ -223,13 +208,6 @@ namespace UnityEngine
     public class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
-
-        /// <summary>The older name of offset.</summary>
-        public Vector2 center
-        {
-            get { return offset; }
-            set { offset = value; }
-        }
 
         internal override Shape2D WorldShape()
         {
@@ -284,12 +262,6 @@ namespace UnityEngine
         public float maxMotorTorque { get; set; }
     }
 
-    public struct JointAngleLimits2D
-    {
-        public float min { get; set; }
-        public float max { get; set; }
-    }
-
     public struct JointTranslationLimits2D
     {
         public float min { get; set; }
@@ -303,7 +275,7 @@ namespace UnityEngine
 
         /// <summary>Whether the two joined bodies still collide with each other (off, as in
         /// Unity).</summary>
-        public bool enableCollision { get; set; }
+        public bool enableCollision { get; }
     }
 
     public abstract class AnchoredJoint2D : Joint2D
@@ -319,8 +291,6 @@ namespace UnityEngine
     {
         public bool useMotor { get; set; }
         public JointMotor2D motor { get; set; }
-        public bool useLimits { get; set; }
-        public JointAngleLimits2D limits { get; set; }
     }
 
     public class SliderJoint2D : AnchoredJoint2D
@@ -355,16 +325,6 @@ namespace UnityEngine
             get { return collider == null ? null : collider.gameObject; }
         }
 
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
-
-        public Rigidbody2D rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
-        }
-
         /// <summary>This body's velocity minus the other's (zero for a missing body).</summary>
         public Vector2 relativeVelocity { get; private set; }
     }
@@ -378,33 +338,12 @@ namespace UnityEngine
 
         /// <summary>The distance as a fraction of the ray's length.</summary>
         public float fraction { get; internal set; }
-
-        public Rigidbody2D rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
-        }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public static class Physics2D
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-        {
-            return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            return Raycast(origin, direction, distance, DefaultRaycastLayers);
-        }
 
         /// <summary>The nearest hit within the distance among enabled colliders (triggers too)
         /// whose layer is in the mask. A ray that starts inside a collider hits it at the
