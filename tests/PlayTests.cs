@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -137,6 +138,29 @@ public class PlayTests
             Assert.Contains("== PlayTrack", g.Do("wait 1"));
             Assert.Equal(time, Scorer.TrackTime);
             Assert.Contains("== LevelComplete", g.Do("wait 2"));
+        }
+    }
+
+    [Fact]
+    public void EveryElementIsBuiltAndMinesIceRopesHooksWheeliesAndTheGroundAct()
+    {
+        using (var g = Play(tricksPerformed: 1))
+        {
+            string[] built = Engine.LiveObjects().Select(o => o.name).ToArray();
+            foreach (string e in new[] { "seesaw", "offsetSeesaw", "coasterCar", "rocket", "box", "pipe", "elevator", "zombie", "bridge", "rope", "swing", "mine", "sign", "gascan", "origin", "fireSound" })
+                Assert.Contains(e + "(Clone)", built);
+            Assert.Contains("Wheelie!", g.Do("place frame 10 1.2 30", "wait 1.2", "place frame 12 1 0", "wait 0.1"));
+            Assert.Contains("Stoppie!", g.Do("place frame 10 1.2 330", "wait 1.2", "place frame 12 1 0", "wait 0.1"));
+            Assert.Contains("[mineBlown]", g.Do("place frame 65 1", "wait 0.1"));
+            g.Do("place frame 45 1", "wait 1");
+            Assert.DoesNotContain(Engine.LiveObjects(), o => o.tag == "ice" && o.GetComponent<Renderer>().enabled);
+            g.Do("place frame 99.5 4", "wait 0.1");
+            Assert.True(RopeSegment.ConnectedToRope);
+            g.Do(g.TapOn("trickRed"), "place frame 109.5 11.6", "wait 0.6", "place frame 109.5 11.6", "wait 0.1");
+            Assert.True(ShaftSwing.ConnectedToHook);
+            Assert.False(Utils.Rider.IsDead);
+            g.Do("place frame 120 1 180", "wait 0.1");
+            Assert.True(Utils.Rider.IsDead);
         }
     }
 }
