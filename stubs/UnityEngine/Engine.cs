@@ -210,8 +210,9 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
+                // As in the engine, a script's exception is logged and the frame goes on.
+                Debug.LogError(e.InnerException);
+                return;
             }
             var routine = result as IEnumerator;
             if (routine != null && target is MonoBehaviour)
@@ -332,7 +333,17 @@ namespace UnityEngine
             co.steppedFrame = Time.frameCount;
             co.waitFor = null;
             co.waitUntil = 0f;
-            if (!co.routine.MoveNext())
+            bool more;
+            try
+            {
+                more = co.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+                more = false;
+            }
+            if (!more)
             {
                 co.done = true;
                 return;
