@@ -163,4 +163,17 @@ public class PlayTests
             Assert.True(Utils.Rider.IsDead);
         }
     }
+
+    [Fact]
+    public void ThrottleButtonStartsTheClockAndAnUpwardStrokeOnTheThumbstickLifts()
+    {
+        using (var g = Play())
+        {
+            Assert.Contains("time \"0.04\"", g.Do(g.TapOn("throttle")));
+            string[] stick = g.TapOn("thumbstick").Split(' ');
+            float before = Utils.Bike.frame.velocity.y;
+            g.Do($"drag {stick[1]} {stick[2]} {stick[1]} {int.Parse(stick[2]) + 90}");
+            Assert.True(Utils.Bike.frame.velocity.y > before + 5f);
+        }
+    }
 }
