@@ -186,7 +186,7 @@ public static partial class Scenes
         level.backgroundParent = background.transform;
         level.backgroundSpriteCollections = Prefabs.BackgroundCollections();
         level.mainCameraScript = cam;
-        level.defaultTrack = Track("Tracks/default.txt");
+        level.defaultTrack = Track("Tracks/world1/01.txt");
         level.steelMaterials = Prefabs.SteelMaterials();
         level.glassMaterial = Prefabs.GlassMaterial();
         level.seeSawPrefab = Prefabs.SeeSaw();

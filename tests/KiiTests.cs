@@ -49,7 +49,7 @@ public class KiiTests
             Put(g, "results", "{\"track\":\"City 1\",\"points\":1,\"time\":9}");
             Put(g, "results", "{\"track\":\"City 2\",\"points\":99999,\"time\":9}");
             g.Start().Do(g.TapOn("playBtn"));
-            g.Do(g.TapOn("\"City 1\""), "wait 2.5", "place frame 5 1", "key D", "place frame 32 1", "wait 3.5");
+            g.Do(g.TapOn("\"City 1\""), "wait 2.5", "place frame 5 1", "key D", "place frame 190 1", "wait 3.5");
             Assert.Contains("globalRank \"1st\"", g.Do("show"));
         }
     }

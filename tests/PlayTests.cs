@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 4, 5 and 15 (PlayTrack) and the rules they rest on. `place` stands in for the
-/// bike's motion: on the default track the ground is at y 0 (the bike stands on it with the frame
+/// bike's motion: on the default track (City 1) the ground is at y 0 (the bike stands on it with the frame
 /// at y 1), the zombie at x 30, fire from 50 to 60, the gascan at 190.</summary>
 public class PlayTests
 {
@@ -37,8 +37,8 @@ public class PlayTests
             g.Do(g.TapOn("\"City 1\""), "wait 2.5", "place frame 5 1");
             Assert.Contains("time \"0.00\"", g.Do("wait 0.1"));
             Assert.DoesNotContain("time \"0.00\"", g.Do("key D"));
-            Assert.Contains("Zombie Kill / 1000", g.Do("place frame 16 1"));
-            Assert.Contains("gascan", g.Do("place frame 32 1", "wait 0.5"));
+            Assert.Contains("Zombie Kill / 1000", g.Do("place frame 30 1"));
+            Assert.Contains("gascan", g.Do("place frame 190 1", "wait 0.5"));
             Assert.Contains("== LevelComplete", g.Do("wait 3"));
         }
     }
@@ -67,7 +67,7 @@ public class PlayTests
             string screen = g.Do(g.TapOn("\"City 1\""), "wait 2.5");
             Assert.DoesNotContain(MusicManager.Instance.audioTracks[0].name, screen);
             Assert.Contains("(volume 1.0)", screen);
-            Assert.Contains("(volume 0.", g.Do("place frame 32 1", "wait 0.3"));
+            Assert.Contains("(volume 0.", g.Do("place frame 190 1", "wait 0.3"));
             Assert.DoesNotContain("  music", g.Do("wait 1"));
         }
     }

@@ -10,11 +10,11 @@ public class ResultTests
         return city[(i + city.Length) % city.Length];
     }
 
-    // Plays City 1 from its start to the gascan at x 32, the clock running a while, and waits out
+    // Plays City 1 from its start to the gascan at x 190, the clock running a while, and waits out
     // the results animation.
     static string Finish(Game g, string seconds)
     {
-        g.Do("wait 0.1", "place frame 5 1", "key D", "wait " + seconds, "place frame 32 1");
+        g.Do("wait 0.1", "place frame 5 1", "key D", "wait " + seconds, "place frame 190 1");
         return g.Do("wait 7");
     }
 
