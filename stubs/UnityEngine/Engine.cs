@@ -470,8 +470,8 @@ namespace UnityEngine
             return go;
         }
 
-        // Engine components keep all their state; game scripts copy what Unity would save: public
-        // fields and [SerializeField] ones.
+        // Engine components keep all their state; game scripts copy what Unity would save: their
+        // public fields.
         static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
             bool engineType = src.GetType().Assembly == typeof(Engine).Assembly;
@@ -479,7 +479,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!engineType && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+                    if (!engineType && !f.IsPublic)
                         continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }

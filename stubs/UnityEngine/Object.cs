@@ -98,11 +98,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -128,12 +123,6 @@ namespace UnityEngine
             _transform.go = this;
             components.Add(_transform);
             Engine.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
         }
 
         public Transform transform
@@ -241,11 +230,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
         public static GameObject Find(string name)
@@ -449,11 +433,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public Transform Find(string childName)
-        {
-            return children.FirstOrDefault(c => c.name == childName);
-        }
-
         public Vector3 localPosition
         {
             get { return lp; }
@@ -470,12 +449,6 @@ namespace UnityEngine
         {
             get { return ls; }
             set { ls = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return lr.eulerAngles; }
-            set { lr = Quaternion.Euler(value); }
         }
 
         public Vector3 position
@@ -499,16 +472,6 @@ namespace UnityEngine
         public Vector3 lossyScale
         {
             get { return _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls); }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
         }
 
         public Vector3 forward
