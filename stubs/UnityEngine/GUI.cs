@@ -4,6 +4,7 @@
 // mouse release inside their rect; TextField returns the text the host typed. Every control drawn
 // in a frame is recorded for the player's printout.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -42,11 +43,6 @@ namespace UnityEngine
             Selected = selected;
         }
 
-        public override string ToString()
-        {
-            return Kind + " \"" + Text + "\"" + (Style != null ? " [" + Style + "]" : "") + (Selected ? " (selected)" : "")
-                + " at " + MathFormat.F(Point.x, "F0") + " " + MathFormat.F(Point.y, "F0");
-        }
     }
 
     public class GUISkin : Object
@@ -56,15 +52,6 @@ namespace UnityEngine
     public class GUIStyle
     {
         public string name = string.Empty;
-
-        public GUIStyle()
-        {
-        }
-
-        public GUIStyle(GUIStyle other)
-        {
-            name = other.name;
-        }
     }
 
     public static class GUI
@@ -137,31 +124,11 @@ namespace UnityEngine
             return ReleasedIn(position);
         }
 
-        public static bool Button(Rect position, Texture image)
-        {
-            Record("Button", NameOf(image), null, position);
-            return ReleasedIn(position);
-        }
-
+        // The rect is split into equal cells side by side.
         public static int Toolbar(Rect position, int selected, Texture[] images)
         {
-            var names = new string[images == null ? 0 : images.Length];
-            for (int i = 0; i < names.Length; i++)
-                names[i] = NameOf(images[i]);
-            return DrawToolbar(position, selected, names);
-        }
-
-        public static int Toolbar(Rect position, int selected, string[] texts)
-        {
-            return DrawToolbar(position, selected, texts ?? new string[0]);
-        }
-
-        // The rect is split into equal cells side by side.
-        static int DrawToolbar(Rect position, int selected, string[] cells)
-        {
+            string[] cells = images.Select(NameOf).ToArray();
             int result = selected;
-            if (cells.Length == 0)
-                return result;
             float w = position.width / cells.Length;
             var rects = new Rect[cells.Length];
             for (int i = 0; i < cells.Length; i++)
