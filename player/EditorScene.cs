@@ -44,15 +44,6 @@ public static partial class Scenes
         // Before the editor too: Scorer.Start resets the zombie count that LoadTrack adds up.
         Obj("scorer", null, 0f, 0f, "scorer").AddComponent<Scorer>().scorePrefab = Prefabs.ScorePopup();
 
-        // The background as in PlayTrack: two rows of six tiles, the time of day behind them.
-        GameObject background = Obj("background", null, BgX, 0f);
-        for (int row = 0; row < 2; row++)
-        {
-            Transform tiles = Obj(row == 0 ? "back" : "fore", background.transform, BgX, 0f).transform;
-            for (int i = 0; i < 6; i++)
-                Sprite(tiles.name + "Tile", tiles, BgX + 20f * i, row == 0 ? 1f : -2.5f, "");
-        }
-
         GameObject handle = Sprite("editHandle", null, 0f, 0f, "editHandle", 0.8f, 0.8f).gameObject;
         handle.AddComponent<EditHandle>();
 
@@ -61,7 +52,7 @@ public static partial class Scenes
         editor.cam = main.gameObject.AddComponent<tk2dCamera>();
         editor.backgroundCam = bgCam.gameObject.AddComponent<tk2dCamera>();
         editor.timeOfDaySprite = Obj("timeOfDay", null, BgX, 3f).AddComponent<tk2dTiledSprite>();
-        editor.backgroundParent = background.transform;
+        editor.backgroundParent = Background();
         editor.backgroundSpriteCollections = Prefabs.BackgroundCollections();
         editor.saveSkin = new GUISkin { name = "saveSkin" };
         editor.icePhysicsMaterial = new PhysicsMaterial2D("ice");

@@ -40,10 +40,7 @@ public static partial class Scenes
         tracks.ratePack = Tracks("ratePack");
         Obj("KiiManager", null, 0f, 0f).AddComponent<KiiManager>();
         Text("Log", null, Hidden, Hidden, "").gameObject.AddComponent<Log>();
-        tk2dSprite loading = Sprite("loading", null, Hidden, Hidden, "loading");
-        loading.gameObject.tag = "loading";
-        loading.GetComponent<Renderer>().enabled = false;
-        loading.gameObject.AddComponent<LoadingGraphic>();
+        Loading(Hidden, Hidden);
 
         const float X = 1000f;
         var menu = Obj("Menu", null, X, 0f).AddComponent<Menu>();

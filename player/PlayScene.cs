@@ -153,10 +153,7 @@ public static partial class Scenes
         tk2dSprite complete = Sprite("levelComplete", null, UiX, 100f, "levelComplete");
         complete.tag = "levelCompleteSprite";
         complete.color = new Color(1f, 1f, 1f, 0f);
-        GameObject loading = Sprite("loading", null, UiX, 0f, "loading").gameObject;
-        loading.tag = "loading";
-        loading.GetComponent<Renderer>().enabled = false;
-        loading.AddComponent<LoadingGraphic>();
+        Loading(UiX, 0f);
 
         var cam = main.gameObject.AddComponent<SimpleCam>();
         main.gameObject.AddComponent<tk2dCamera>();
@@ -173,17 +170,10 @@ public static partial class Scenes
         bgc.player = frame.transform;
         bgc.minXAndY = new Vector2(BgX - 100f, -100f);
         bgc.maxXAndY = new Vector2(BgX + 100f, 100f);
-        GameObject background = Obj("background", null, BgX, 0f);
-        for (int row = 0; row < 2; row++)
-        {
-            Transform tiles = Obj(row == 0 ? "back" : "fore", background.transform, BgX, 0f).transform;
-            for (int i = 0; i < 6; i++)
-                Sprite(tiles.name + "Tile", tiles, BgX + 20f * i, row == 0 ? 1f : -2.5f, "");
-        }
 
         var level = Obj("level", null, 0f, 0f).AddComponent<Level>();
         level.timeOfDaySprite = Obj("timeOfDay", null, BgX, 3f).AddComponent<tk2dTiledSprite>();
-        level.backgroundParent = background.transform;
+        level.backgroundParent = Background();
         level.backgroundSpriteCollections = Prefabs.BackgroundCollections();
         level.mainCameraScript = cam;
         level.defaultTrack = Track("Tracks/world1/01.txt");
@@ -208,5 +198,18 @@ public static partial class Scenes
         level.iceEmitterPrefab = Prefabs.IceEmitter();
         level.terrainPrefab = Prefabs.Terrain();
         level.fireSoundPrefab = Prefabs.FireSound();
+    }
+
+    /// <summary>The background parent: two rows of six tiles 20 units apart, far to the left.</summary>
+    static Transform Background()
+    {
+        GameObject background = Obj("background", null, BgX, 0f);
+        for (int row = 0; row < 2; row++)
+        {
+            Transform tiles = Obj(row == 0 ? "back" : "fore", background.transform, BgX, 0f).transform;
+            for (int i = 0; i < 6; i++)
+                Sprite(tiles.name + "Tile", tiles, BgX + 20f * i, row == 0 ? 1f : -2.5f, "");
+        }
+        return background.transform;
     }
 }

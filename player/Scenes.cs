@@ -70,6 +70,15 @@ public static partial class Scenes
         return cam;
     }
 
+    /// <summary>The "loading" object that ScreenLoader shows, hidden until then.</summary>
+    static void Loading(float x, float y)
+    {
+        tk2dSprite loading = Sprite("loading", null, x, y, "loading");
+        loading.gameObject.tag = "loading";
+        loading.GetComponent<Renderer>().enabled = false;
+        loading.gameObject.AddComponent<LoadingGraphic>();
+    }
+
     public static AudioClip Clip(string name)
     {
         return new AudioClip(name);
