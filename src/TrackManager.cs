@@ -187,7 +187,7 @@ public class TrackManager : MonoBehaviour
 			currentWorld++;
 			tracks = GetTrackAssetsForWorld(currentWorld);
 		}
-		return tracks[0];
+		return tracks == null ? null : tracks[0];
 	}
 
 	public static int NumUnlockedTracksInWorld(int world)

@@ -69,6 +69,21 @@ public class ResultTests
     }
 
     [Fact]
+    public void NextAfterTheLastSpaceTrackWithNoCustomTrackShowsTheEndThenTrackSelect()
+    {
+        using (var g = new Game(completedTracks: 60).Start())
+        {
+            TrackManager.currentWorld = 2;
+            Level.CurrentLevel = TrackManager.GetTrackAssetsForWorld(2)[20];
+            Application.LoadLevel("LevelComplete");
+            g.Do("wait 0.1");
+            Assert.Contains("endOfWorld [EndOfWorld3]", g.Do(g.TapOn("next @"), "wait 0.1"));
+            Assert.StartsWith("== TrackSelect", g.Do("tap 400 240"));
+            Assert.Equal(2, TrackManager.currentWorld);
+        }
+    }
+
+    [Fact]
     public void ImprovedOnlyOnMorePointsOrSamePointsFasterRiderAt15TricksFrom10()
     {
         using (new Game(completedTracks: 9))
