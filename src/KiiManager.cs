@@ -25,15 +25,22 @@ public class KiiManager : MonoBehaviour {
 			return;
 		}
 		// The first run registers a pseudo user (no name or password) and keeps its access token
-		// as the PlayerId; later runs sign the same user in with it.
+		// as the PlayerId; later runs sign the same user in with it, or register anew when the
+		// server does not know it.
 		Kii.Initialize("bikegame", "bikegame", Kii.Site.US);
+		if (Settings.Instance.PlayerId.Length > 0) {
+			try {
+				KiiUser.LoginWithToken(Settings.Instance.PlayerId);
+			}
+			catch (CloudException e) {
+				Utils.Log(e.Message);
+				Settings.Instance.PlayerId = string.Empty;
+			}
+		}
 		if (Settings.Instance.PlayerId.Length == 0) {
 			KiiUser.RegisterAsPseudoUser();
 			Settings.Instance.PlayerId = KiiUser.AccessToken;
 			Settings.Instance.Write();
-		}
-		else {
-			KiiUser.LoginWithToken(Settings.Instance.PlayerId);
 		}
 		loggedIn = true;
 	}

@@ -42,15 +42,18 @@ public class KiiTests
     }
 
     [Fact]
-    public void AResultAheadOfEarlierOnesShowsFirstPlace()
+    public void AResultAheadOfEarlierOnesShowsFirstPlaceForAPlayerTheServerDoesNotKnow()
     {
         using (var g = new Game())
         {
+            Settings.Instance.PlayerId = "gone";
+            Settings.Instance.Write();
             Put(g, "results", "{\"track\":\"City 1\",\"points\":1,\"time\":9}");
             Put(g, "results", "{\"track\":\"City 2\",\"points\":99999,\"time\":9}");
             g.Start().Do(g.TapOn("playBtn"));
             g.Do(g.TapOn("\"City 1\""), "wait 2.5", "place frame 5 1", "key D", "place frame 190 1", "wait 3.5");
             Assert.Contains("globalRank \"1st\"", g.Do("show"));
+            Assert.NotEqual("gone", Settings.Instance.PlayerId);
         }
     }
 

@@ -52,12 +52,23 @@ namespace KiiCorp.Cloud.Storage
             return LoginWithToken(token);
         }
 
-        /// <summary>Signs in the user the token was given to; an unknown token throws.</summary>
+        /// <summary>Signs in the user the token was given to; a token the server does not know throws.</summary>
         public static KiiUser LoginWithToken(string token)
         {
-            CurrentUser = new KiiUser { ID = File.ReadAllText(Path.Combine(Kii.DataPath, "users", token)) };
+            string user = Path.Combine(Kii.DataPath, "users", token);
+            if (!File.Exists(user))
+                throw new CloudException("unknown user");
+            CurrentUser = new KiiUser { ID = File.ReadAllText(user) };
             AccessToken = token;
             return CurrentUser;
+        }
+    }
+
+    /// <summary>The server refused the call.</summary>
+    public class CloudException : Exception
+    {
+        public CloudException(string message) : base(message)
+        {
         }
     }
 
