@@ -81,6 +81,7 @@ public class LevelEditor : MonoBehaviour
 	
 	private bool hitEsc = false;
 	private bool showDeleteConf = false;
+	private bool shareOnSave = false;
 	
 	private Vector2? terrainTouch = null;
 	
@@ -297,6 +298,7 @@ public class LevelEditor : MonoBehaviour
 			{ 
 				hitEsc = false;
 				showFileField = false; 
+				shareOnSave = false;
 			} 
 		}
 	}
@@ -315,9 +317,13 @@ public class LevelEditor : MonoBehaviour
 		ScreenLoader.LoadLevel("TrackSelect");
 	}
 	
+	/// <summary>
+	/// Saves first, as the save button does, and WriteToFile uploads the saved text.
+	/// </summary>
 	private void ShareLevel()
 	{
-		KiiManager.Instance.UploadTrack(EditLevelAsset.DisplayName, EditLevelAsset.DataAsString());
+		shareOnSave = true;
+		SaveLevel(string.Empty);
 	}
 	
 	/// <summary>
@@ -1003,6 +1009,7 @@ public class LevelEditor : MonoBehaviour
 		
 		TrackManager.ReloadCustomTracks();
 		Level.CurrentLevel = EditLevelAsset;
+		if (shareOnSave) { shareOnSave = false; KiiManager.Instance.UploadTrack(EditLevelAsset.DisplayName, EditLevelAsset.DataAsString()); }
 		
 		if (nextScene.Length > 0) { Application.LoadLevel(nextScene); }
 	}

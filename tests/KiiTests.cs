@@ -27,15 +27,20 @@ public class KiiTests
         }
     }
 
+    // A new track's share asks its name first; a later share saves what was added since.
     [Fact]
-    public void ATrackSavedAndSharedInTheEditorIsListedForDownload()
+    public void ATrackSharedInTheEditorIsSavedFirstAndListedForDownload()
     {
         using (var g = new Game().Start())
         {
             g.Do(g.TapOn("createBtn"), "wait 0.1");
-            g.Do(g.TapOn("save ["));
-            g.Do("type Hill", g.TapOn("\"Save\""));
             g.Do(g.TapOn("share ["));
+            g.Do("type Hill", g.TapOn("\"Save\""));
+            g.Do(g.TapOn("zombie ["), "tap 500 350", g.TapOn("share ["));
+            string[] shared = Directory.GetFiles(Path.Combine(g.Dir, "kii", "tracks")).Select(File.ReadAllText).ToArray();
+            Assert.Equal(2, shared.Length);
+            Assert.Single(shared, t => t.Contains("zombie:"));
+            Assert.Contains("zombie:", File.ReadAllText(Path.Combine(g.Dir, "Hill.custom")));
             Application.LoadLevel("TrackDownload");
             Assert.Contains("Button \"Hill\"", g.Do("wait 0.1"));
         }
