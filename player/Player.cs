@@ -29,10 +29,21 @@ public class Player
         get { return Engine.QuitRequested; }
     }
 
+    // The rider's poses since the last command began, the last one current.
+    readonly List<int> poses = new List<int>();
+
     public void Frames(int count)
     {
         for (int i = 0; i < count && !Engine.QuitRequested; i++)
+        {
             Engine.Frame();
+            GameObject rider = GameObject.FindGameObjectWithTag("Rider");
+            int pose = rider == null ? 0 : rider.GetComponent<Animator>().GetInteger("RiderPose");
+            if (rider == null)
+                poses.Clear();
+            else if (poses.Count == 0 || poses[poses.Count - 1] != pose)
+                poses.Add(pose);
+        }
     }
 
     /// <summary>Runs one command; returns an error text, or null.</summary>
@@ -41,6 +52,8 @@ public class Player
         string[] a = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (a.Length == 0)
             return null;
+        if (poses.Count > 1)
+            poses.RemoveRange(0, poses.Count - 1);
         try
         {
             switch (a[0])
@@ -147,7 +160,8 @@ public class Player
     }
 
     /// <summary>What the screen shows: the scene and clock, the GUI controls, what each camera
-    /// sees, the ad banner and the music.</summary>
+    /// sees (with the particle effects playing), the rider's poses during the last command and the
+    /// bike's motion, the ad banner and the music.</summary>
     public string Screen()
     {
         var sb = new StringBuilder();
@@ -162,13 +176,18 @@ public class Player
         foreach (Camera cam in Camera.allCameras)
         {
             var seen = new List<string>();
-            foreach (Renderer rend in Engine.LiveObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Renderer>()))
+            foreach (Renderer rend in Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Renderer>()))
             {
-                if (rend == null || !rend.enabled)
+                if (!rend.enabled)
                     continue;
-                string what = Describe(rend.gameObject);
+                string what = Describe(rend);
                 if (what == null)
+                {
+                    what = Mesh(cam, rend);
+                    if (what != null)
+                        seen.Add(what);
                     continue;
+                }
                 Vector3 p = cam.WorldToScreenPoint(rend.transform.position);
                 if (!OnScreen(p))
                     continue;
@@ -177,8 +196,15 @@ public class Player
             if (seen.Count == 0)
                 continue;
             sb.AppendFormat("  camera {0}:\n", cam.name);
-            foreach (var g in seen.GroupBy(s => s.Substring(0, s.IndexOf(" @"))))
+            foreach (var g in seen.GroupBy(s => s.Contains(" @") ? s.Substring(0, s.IndexOf(" @")) : s))
                 sb.AppendFormat("    {0}{1}\n", g.Count() > 1 ? g.Count() + "x " + g.Key : g.First(), "");
+        }
+        GameObject frame = GameObject.FindGameObjectWithTag("frame");
+        if (poses.Count > 0 && frame != null)
+        {
+            Rigidbody2D body = frame.GetComponent<Rigidbody2D>();
+            sb.AppendFormat(Inv, "  rider pose {0}, bike velocity ({1:0.0}, {2:0.0}), angular velocity {3:0.0}\n",
+                string.Join(" -> ", poses), body.velocity.x, body.velocity.y, body.angularVelocity);
         }
         if (Prime31.WinPhoneAdProxy.WinPhoneAd.CurrentAd != null)
             sb.AppendFormat("  ad banner {0}\n", Prime31.WinPhoneAdProxy.WinPhoneAd.CurrentAd.adUnitId);
@@ -194,8 +220,26 @@ public class Player
         return p.x >= 0 && p.x <= UnityEngine.Screen.width && p.y >= 0 && p.y <= UnityEngine.Screen.height;
     }
 
-    static string Describe(GameObject go)
+    // A mesh (the terrain) by its tag and material, from the low to the high end of its bounds on the
+    // screen; null when it lies off the screen.
+    static string Mesh(Camera cam, Renderer rend)
     {
+        MeshFilter filter = rend.GetComponent<MeshFilter>();
+        if (filter == null || filter.mesh == null || rend.material == null || filter.mesh.vertices.Length == 0)
+            return null;
+        Vector3[] v = filter.mesh.vertices.Select(p => cam.WorldToScreenPoint(rend.transform.TransformPoint(p))).ToArray();
+        var low = new Vector2(v.Min(p => p.x), v.Min(p => p.y));
+        var high = new Vector2(v.Max(p => p.x), v.Max(p => p.y));
+        if (high.x < 0 || high.y < 0 || low.x > UnityEngine.Screen.width || low.y > UnityEngine.Screen.height)
+            return null;
+        return string.Format(Inv, "{0} {1} <{2}> {3:0},{4:0} to {5:0},{6:0}", rend.name, rend.tag, rend.material.name, low.x, low.y, high.x, high.y);
+    }
+
+    static string Describe(Renderer rend)
+    {
+        GameObject go = rend.gameObject;
+        if (rend is ParticleSystemRenderer)
+            return go.GetComponent<ParticleSystem>().isPlaying ? go.name + " (particles)" : null;
         var text = go.GetComponent<tk2dTextMesh>();
         if (text != null)
             return string.Format("{0} \"{1}\"", go.name, (text.text ?? string.Empty).Replace("\n", " / "));

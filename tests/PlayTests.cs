@@ -91,7 +91,9 @@ public class PlayTests
             string red = g.TapOn("trickRed"), green = g.TapOn("trickGreen"), blue = g.TapOn("trickBlue");
             g.Do("place frame 10 6", "wait 0.1", red, green, blue);
             Assert.False(Utils.Rider.performingTrick);
-            Assert.Contains("Lazy Boy! / 300", g.Do("wait 0.5", blue, green, red));
+            string trick = g.Do("wait 0.5", blue, green, red);
+            Assert.Contains("Lazy Boy! / 300", trick);
+            Assert.Contains("rider pose -1 -> 10,", trick);
             Assert.True(Settings.Instance.TrickJustUnlocked);
             g.Do("place frame 12 1 0", "wait 0.1");
             Assert.True(Utils.Rider.IsDead);
@@ -104,9 +106,9 @@ public class PlayTests
     {
         using (var g = Play())
         {
-            g.Do("place frame 55 1", "wait 1", "place frame 55 6", "place frame 55 1", "wait 1.4");
+            Assert.Contains("fireEmitter(Clone) (particles)", g.Do("place frame 55 1", "wait 1", "place frame 55 6", "place frame 55 1", "wait 1.4"));
             Assert.False(Utils.Rider.IsDead);
-            g.Do("wait 0.2");
+            Assert.Contains("riderFire (particles)", g.Do("wait 0.2"));
             Assert.True(Utils.Rider.IsDead);
         }
     }
@@ -123,7 +125,8 @@ public class PlayTests
         {
             g.Do("place frame 30 6", "wait 0.1", g.TapOn("trickRed"), g.TapOn("trickGreen"), g.TapOn("trickBlue"));
             Assert.Equal(1000, Scorer.ZombieScore);
-            Assert.DoesNotContain("zhead", g.Player.Screen());
+            Assert.DoesNotContain("zhead [", g.Player.Screen());
+            Assert.Contains("zhead (particles)", g.Player.Screen());
         }
     }
 
@@ -146,14 +149,17 @@ public class PlayTests
     {
         using (var g = Play(tricksPerformed: 1))
         {
+            Assert.Contains("terrain(Clone) steel <steelCity>", g.Player.Screen());
             string[] built = Engine.LiveObjects().Select(o => o.name).ToArray();
             foreach (string e in new[] { "seesaw", "offsetSeesaw", "coasterCar", "rocket", "box", "pipe", "elevator", "zombie", "bridge", "rope", "swing", "mine", "sign", "gascan", "origin", "fireSound" })
                 Assert.Contains(e + "(Clone)", built);
             Assert.Contains("Wheelie!", g.Do("place frame 10 1.2 30", "wait 1.2", "place frame 12 1 0", "wait 0.1"));
             Assert.Contains("Stoppie!", g.Do("place frame 10 1.2 330", "wait 1.2", "place frame 12 1 0", "wait 0.1"));
             Assert.Contains("[mineBlown]", g.Do("place frame 65 1", "wait 0.1"));
-            g.Do("place frame 45 1", "wait 1");
-            Assert.DoesNotContain(Engine.LiveObjects(), o => o.tag == "ice" && o.GetComponent<Renderer>().enabled);
+            Assert.Contains("terrain(Clone) ice <crackedGlass>", g.Do("place frame 45 1", "wait 0.1"));
+            string shattered = g.Do("wait 0.9");
+            Assert.Contains("iceEmitter(Clone) (particles)", shattered);
+            Assert.DoesNotContain(" ice <", shattered);
             g.Do("place frame 99.5 4", "wait 0.1");
             Assert.True(RopeSegment.ConnectedToRope);
             g.Do(g.TapOn("trickRed"), "place frame 109.5 11.6", "wait 0.6", "place frame 109.5 11.6", "wait 0.1");
@@ -171,9 +177,8 @@ public class PlayTests
         {
             Assert.Contains("time \"0.04\"", g.Do(g.TapOn("throttle")));
             string[] stick = g.TapOn("thumbstick").Split(' ');
-            float before = Utils.Bike.frame.velocity.y;
-            g.Do($"drag {stick[1]} {stick[2]} {stick[1]} {int.Parse(stick[2]) + 90}");
-            Assert.True(Utils.Bike.frame.velocity.y > before + 5f);
+            g.Do("place frame 5 1");
+            Assert.Matches(@"rider pose -1 -> 1 -> -1, bike velocity \(0\.0, [5-9]\.", g.Do($"drag {stick[1]} {stick[2]} {stick[1]} {int.Parse(stick[2]) + 90}"));
         }
     }
 }
