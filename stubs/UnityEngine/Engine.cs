@@ -79,7 +79,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.Reset();
             Input.Reset();
-            Random.InitState(0);
+            Random.InitState(Environment.TickCount);
             Load(firstScene);
         }
 

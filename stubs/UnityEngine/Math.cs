@@ -681,7 +681,7 @@ namespace UnityEngine
         }
     }
 
-    // Deterministic: seeded with 0 at start-up; InitState reseeds.
+    // Engine.Boot seeds it from the clock, as the engine does at each launch; InitState reseeds.
     public static class Random
     {
         private static System.Random _rng = new System.Random(0);
