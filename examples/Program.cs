@@ -20,15 +20,10 @@ public static class Example
         Ride(50, 0f);
         Console.WriteLine("FollowCam: bike on the ground at " + frame.transform.position + ", camera at " + followCam.transform.position);
         Ride(100, 5f);
-        Console.WriteLine("FollowCam: bike 2 s in the air at " + frame.transform.position + ", camera at " + followCam.transform.position + " (lower, zoomed out)");
+        Console.WriteLine("FollowCam: bike 2 s in the air at " + frame.transform.position + ", camera at " + followCam.transform.position);
 
         // A swipe up and right on the pad, as touches; it acts once the finger leaves the pad.
-        Input.HostTouches(new[] { new Touch { position = new Vector2(350f, 200f) } });
-        Engine.Frame();
-        Input.HostTouches(new[] { new Touch { position = new Vector2(420f, 260f) } });
-        Engine.Frame();
-        Input.HostTouches(new Touch[0]);
-        Engine.Frame();
+        Swipe(new Vector2(350f, 200f), new Vector2(420f, 260f));
         Console.WriteLine("Touchpad: swipe (350,200)->(420,260): frame angularVelocity " + frame.angularVelocity.ToString("F1") + ", velocity " + frame.velocity);
 
         // A mouse drag to the right spins the ball, whose spin turns the frame every step.
@@ -42,6 +37,8 @@ public static class Example
         Frames(12);
         Console.WriteLine("Trackball: drag (100,240)->(250,240): ball spin " + ball.GetComponent<Rigidbody>().angularVelocity + ", frame angularVelocity " + before.ToString("F1") + " -> " + frame.angularVelocity.ToString("F1"));
         ball.enabled = false;
+        Swipe(new Vector2(350f, 200f), new Vector2(350.5f, 200f));
+        Console.WriteLine("Touchpad: swipe (350,200)->(350.5,200): frame angularVelocity " + frame.angularVelocity.ToString("F1"));
 
         var looped = new GameObject("loopedEffect");
         looped.AddComponent<CFX3_Demo_Translate>();
@@ -73,8 +70,19 @@ public static class Example
         var turn = demoCam.gameObject.AddComponent<CFX_Demo_RotateCamera>();
         turn.rotationCenter = Scenes.Obj("centre", null, 0f, 0f).transform;
         Console.WriteLine("CFX_Demo_RotateCamera: camera at " + demoCam.transform.position + " facing " + demoCam.transform.forward);
+        float start = Time.time;
         Frames(150);
-        Console.WriteLine("  after 3 s at 30 deg/s: at " + demoCam.transform.position + " facing " + demoCam.transform.forward + ", turned " + demoCam.transform.eulerAngles.y.ToString("F0") + " deg round the centre");
+        Console.WriteLine("  after " + (Time.time - start).ToString("F1") + " s: at " + demoCam.transform.position + " facing " + demoCam.transform.forward + ", turned " + demoCam.transform.eulerAngles.y.ToString("F0") + " deg round the centre");
+    }
+
+    static void Swipe(Vector2 from, Vector2 to)
+    {
+        Input.HostTouches(new[] { new Touch { position = from } });
+        Engine.Frame();
+        Input.HostTouches(new[] { new Touch { position = to } });
+        Engine.Frame();
+        Input.HostTouches(new Touch[0]);
+        Engine.Frame();
     }
 
     static void Frames(int n)
@@ -124,6 +132,7 @@ public static class Example
         // The pad (4 x 4 units) and the ball stand apart, in their own UI camera's view.
         Camera uiCam = Scenes.Cam("uiCam", 1000f, 0f);
         var pad = Scenes.Sprite("touchpad", null, 1000f, 0f, "pad", 4f, 4f).gameObject.AddComponent<Touchpad>();
+        pad.gameObject.AddComponent<Rigidbody>();
         pad.uiCam = uiCam;
         pad.bike = bike;
         ball = Scenes.Obj("trackball", null, 1000f, 3f).AddComponent<Trackball>();

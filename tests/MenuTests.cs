@@ -163,7 +163,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void AboutDonateAsksTheStoreThenMakesTheUserProForThisRun()
+    public void AboutDonateAsksTheStoreThenMakesTheUserProForThisRunOrForGoodWhenPaid()
     {
         using (var g = new Game())
         {
@@ -174,6 +174,15 @@ public class MenuTests
             Assert.StartsWith("== Intro", s);
             Assert.Contains("proMark", s);
             Assert.False(Settings.Instance.IsProUser);
+            Assert.DoesNotContain("ad banner", Tap(g, "playBtn"));
+        }
+        using (var g = new Game())
+        {
+            // A store that answers paid: the pro edition is saved and kept on the next launch.
+            Prime31.WinPhoneStore.Store.TestAnswersPaid = true;
+            try { Tap(g.Start(), "aboutBtn", "donateBtn"); }
+            finally { Prime31.WinPhoneStore.Store.TestAnswersPaid = false; }
+            Assert.Contains("proMark", g.Start().Do("show"));
             Assert.DoesNotContain("ad banner", Tap(g, "playBtn"));
         }
     }

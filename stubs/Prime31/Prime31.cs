@@ -9,15 +9,11 @@ namespace Prime31.WinPhoneAdProxy
 {
     public enum WinPhoneAdHorizontalAlignment
     {
-        Left,
-        Center,
-        Right
+        Center
     }
 
     public enum WinPhoneAdVerticalAlignment
     {
-        Top,
-        Center,
         Bottom
     }
 

@@ -527,13 +527,11 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get; internal set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; }
 
         internal static void Reset()
         {
             time = timeSinceLevelLoad = realtimeSinceStartup = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
 
         internal static void Advance()
@@ -628,7 +626,6 @@ namespace UnityEngine
         static bool held, down, up;
         static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         static Touch[] touchArray = new Touch[0];
         static float scroll;
 
@@ -637,7 +634,6 @@ namespace UnityEngine
             held = down = up = false;
             keysHeld.Clear();
             keysDown.Clear();
-            keysUp.Clear();
             touchArray = new Touch[0];
             scroll = 0f;
         }
@@ -646,7 +642,6 @@ namespace UnityEngine
         {
             down = up = false;
             keysDown.Clear();
-            keysUp.Clear();
             scroll = 0f;
         }
 
@@ -674,8 +669,8 @@ namespace UnityEngine
         {
             if (press && keysHeld.Add(key))
                 keysDown.Add(key);
-            else if (!press && keysHeld.Remove(key))
-                keysUp.Add(key);
+            else if (!press)
+                keysHeld.Remove(key);
         }
 
         public static void HostTouches(Touch[] touches)
@@ -708,11 +703,6 @@ namespace UnityEngine
             return button == 0 && up;
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && held;
-        }
-
         public static int touchCount
         {
             get { return touchArray.Length; }
@@ -736,11 +726,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return keysDown.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return keysUp.Contains(key);
         }
 
         public static float GetAxis(string axisName)

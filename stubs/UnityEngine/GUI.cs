@@ -71,9 +71,6 @@ namespace UnityEngine
             get { return drawn; }
         }
 
-        /// <summary>The name last given to FocusControl this frame, or null.</summary>
-        public static string FocusedControl { get; private set; }
-
         /// <summary>Host: the next TextField drawn takes this as its whole new value.</summary>
         public static void HostType(string text)
         {
@@ -85,7 +82,6 @@ namespace UnityEngine
             drawn.Clear();
             skin = defaultSkin;
             matrix = Matrix4x4.identity;
-            FocusedControl = null;
         }
 
         static Vector2 ToScreen(Vector2 guiPoint)
@@ -175,9 +171,9 @@ namespace UnityEngine
             return result;
         }
 
+        /// <summary>The typed text goes to the next TextField drawn, focused or not.</summary>
         public static void FocusControl(string name)
         {
-            FocusedControl = name;
         }
     }
 }

@@ -64,11 +64,6 @@ namespace UnityEngine
             Engine.Destroy(obj, 0f);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.Destroy(obj, t);
-        }
-
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -198,11 +193,6 @@ namespace UnityEngine
                 CollectInChildren(t.GetChild(i), found, includeInactive);
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentsInChildren<T>().FirstOrDefault();
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -220,11 +210,6 @@ namespace UnityEngine
             components.Add(c);
             Engine.ComponentAdded(c);
             return c;
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            Engine.SendMessage(this, methodName, value);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -284,15 +269,6 @@ namespace UnityEngine
             return go.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return go.GetComponentInChildren<T>();
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            go.SendMessage(methodName, value);
-        }
 
         // Called by the engine once a frame for the engine's own components (animators,
         // particles) on active objects.

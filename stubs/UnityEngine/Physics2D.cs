@@ -272,10 +272,6 @@ namespace UnityEngine
     {
         /// <summary>The other body, or null for a joint to a fixed point in the world.</summary>
         public Rigidbody2D connectedBody { get; set; }
-
-        /// <summary>Whether the two joined bodies still collide with each other (off, as in
-        /// Unity).</summary>
-        public bool enableCollision { get; }
     }
 
     public abstract class AnchoredJoint2D : Joint2D
@@ -335,9 +331,6 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public float distance { get; internal set; }
-
-        /// <summary>The distance as a fraction of the ray's length.</summary>
-        public float fraction { get; internal set; }
     }
 
     public static class Physics2D
@@ -375,7 +368,6 @@ namespace UnityEngine
                 best.distance = (float)t;
                 best.point = new Vector2((float)(origin.x + dx * t), (float)(origin.y + dy * t));
                 best.normal = new Vector2((float)nx, (float)ny);
-                best.fraction = float.IsInfinity(distance) || distance == 0f ? 0f : (float)(t / distance);
             }
             return best;
         }
@@ -670,7 +662,7 @@ namespace UnityEngine
         /// <summary>Finds the collider pairs that begin to overlap this step and sends each
         /// object OnTriggerEnter2D (either is a trigger) or OnCollisionEnter2D. As in Unity,
         /// two colliders with no Rigidbody2D between them never touch, nor do two bodies held
-        /// together by an enabled joint (unless it has enableCollision).</summary>
+        /// together by an enabled joint.</summary>
         static partial void PhysicsStep()
         {
             var entries = new List<PhysicsContact>();
@@ -741,7 +733,7 @@ namespace UnityEngine
             foreach (Joint2D joint in LiveJoints())
             {
                 Rigidbody2D own = joint.gameObject.GetComponent<Rigidbody2D>();
-                if (joint.enableCollision || own == null || joint.connectedBody == null)
+                if (own == null || joint.connectedBody == null)
                     continue;
                 set.Add((own, joint.connectedBody));
                 set.Add((joint.connectedBody, own));

@@ -14,7 +14,6 @@ namespace UnityEngine
     /// (orthographicSize, divided by a tk2dCamera's ZoomFactor when the object has one).</summary>
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         /// <summary>The first live, active, enabled camera whose object is tagged MainCamera.</summary>

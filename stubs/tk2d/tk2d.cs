@@ -33,7 +33,6 @@ public class tk2dBaseSprite : MonoBehaviour
     /// <summary>The sprite shown. The scene builder sets the initial one.</summary>
     public string spriteName = string.Empty;
 
-    public tk2dSpriteCollectionData Collection { get; set; }
     public Color color { get; set; } = Color.white;
     public Vector3 scale { get; set; } = Vector3.one;
 
@@ -54,7 +53,6 @@ public class tk2dBaseSprite : MonoBehaviour
 
     public void SetSprite(tk2dSpriteCollectionData newCollection, string name)
     {
-        Collection = newCollection;
         SetSprite(name);
     }
 }
@@ -150,14 +148,11 @@ public class tk2dCamera : MonoBehaviour
     public float ZoomFactor { get; set; } = 1f;
 }
 
-/// <summary>Keeps whether the sprite animation is playing.</summary>
+/// <summary>The sprite animation: with no pixels drawn, Play has nothing to show.</summary>
 [RequireComponent(typeof(MeshRenderer))]
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-    public bool IsPlaying { get; private set; }
-
     public void Play()
     {
-        IsPlaying = true;
     }
 }
