@@ -29,19 +29,25 @@ public class Player
         get { return Engine.QuitRequested; }
     }
 
-    // The rider's poses since the last command began, the last one current.
+    // The rider's poses since the last command began, the last one current; the rider is looked
+    // up again only once its scene is gone.
     readonly List<int> poses = new List<int>();
+    GameObject rider;
 
     public void Frames(int count)
     {
         for (int i = 0; i < count && !Engine.QuitRequested; i++)
         {
             Engine.Frame();
-            GameObject rider = GameObject.FindGameObjectWithTag("Rider");
-            int pose = rider == null ? 0 : rider.GetComponent<Animator>().GetInteger("RiderPose");
             if (rider == null)
+                rider = GameObject.FindGameObjectWithTag("Rider");
+            if (rider == null)
+            {
                 poses.Clear();
-            else if (poses.Count == 0 || poses[poses.Count - 1] != pose)
+                continue;
+            }
+            int pose = rider.GetComponent<Animator>().GetInteger("RiderPose");
+            if (poses.Count == 0 || poses[poses.Count - 1] != pose)
                 poses.Add(pose);
         }
     }
@@ -225,9 +231,10 @@ public class Player
     static string Mesh(Camera cam, Renderer rend)
     {
         MeshFilter filter = rend.GetComponent<MeshFilter>();
-        if (filter == null || filter.mesh == null || rend.material == null || filter.mesh.vertices.Length == 0)
+        Vector3[] v = filter == null || filter.mesh == null || rend.material == null ? new Vector3[0] : filter.mesh.vertices;
+        if (v.Length == 0)
             return null;
-        Vector3[] v = filter.mesh.vertices.Select(p => cam.WorldToScreenPoint(rend.transform.TransformPoint(p))).ToArray();
+        v = v.Select(p => cam.WorldToScreenPoint(rend.transform.TransformPoint(p))).ToArray();
         var low = new Vector2(v.Min(p => p.x), v.Min(p => p.y));
         var high = new Vector2(v.Max(p => p.x), v.Max(p => p.y));
         if (high.x < 0 || high.y < 0 || low.x > UnityEngine.Screen.width || low.y > UnityEngine.Screen.height)
