@@ -21,6 +21,11 @@ public static class Example
         Console.WriteLine("FollowCam: bike on the ground at " + frame.transform.position + ", camera at " + followCam.transform.position);
         Ride(100, 5f);
         Console.WriteLine("FollowCam: bike 2 s in the air at " + frame.transform.position + ", camera at " + followCam.transform.position);
+        Ride(60, 0f, -0.1f);
+        Ride(2, 0f);
+        Console.Write("FollowCam: back 6 units, then 0.2 forward: going backwards " + followCam.goingBackwards);
+        Ride(43, 0f);
+        Console.WriteLine(", at 4.5 forward: " + followCam.goingBackwards);
 
         // A swipe up and right on the pad, as touches; it acts once the finger leaves the pad.
         Swipe(new Vector2(350f, 200f), new Vector2(420f, 260f));
@@ -37,8 +42,13 @@ public static class Example
         Frames(12);
         Console.WriteLine("Trackball: drag (100,240)->(250,240): ball spin " + ball.GetComponent<Rigidbody>().angularVelocity + ", frame angularVelocity " + before.ToString("F1") + " -> " + frame.angularVelocity.ToString("F1"));
         ball.enabled = false;
+        // A tap of one step on the pad, then a sub-pixel swipe.
+        Input.HostTouches(new[] { new Touch { position = new Vector2(380f, 230f) } });
+        Engine.Frame();
+        Input.HostTouches(new Touch[0]);
+        Engine.Frame();
         Swipe(new Vector2(350f, 200f), new Vector2(350.5f, 200f));
-        Console.WriteLine("Touchpad: swipe (350,200)->(350.5,200): frame angularVelocity " + frame.angularVelocity.ToString("F1"));
+        Console.WriteLine("Touchpad: a tap, then swipe (350,200)->(350.5,200): frame angularVelocity " + frame.angularVelocity.ToString("F1"));
 
         var looped = new GameObject("loopedEffect");
         looped.AddComponent<CFX3_Demo_Translate>();
@@ -91,12 +101,12 @@ public static class Example
             Engine.Frame();
     }
 
-    /// <summary>Moves the bike 0.1 units forward a frame, at a height over the ground.</summary>
-    static void Ride(int frames, float y)
+    /// <summary>Moves the bike dx units a frame (0.1 forward unless told), at a height over the ground.</summary>
+    static void Ride(int frames, float y, float dx = 0.1f)
     {
         for (int i = 0; i < frames; i++)
         {
-            frame.transform.position = new Vector3(frame.transform.position.x + 0.1f, y, 0f);
+            frame.transform.position = new Vector3(frame.transform.position.x + dx, y, 0f);
             Engine.Frame();
         }
     }

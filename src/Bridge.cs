@@ -35,11 +35,11 @@ public class Bridge : MonoBehaviour
         }
 
         var prevSegment = segment;
-        GameObject thisSegment = null;
+        GameObject thisSegment = segment;
         var connectedAnchor = new Vector2(0.9f, 0f);
 
         // The template counts as one segment, so numSegments - 1 copies are made. With numSegments
-        // at 1 or less no copy is made, thisSegment stays null, and the AddComponent below fails.
+        // at 1 or less no copy is made, and the end hinge goes on the template.
         for (int segmentNum = 0; segmentNum < numSegments - 1; segmentNum++)
         {
             thisSegment = (GameObject)Instantiate(segment, new Vector3(anchorPoint.x + width, anchorPoint.y, 0), Quaternion.identity);

@@ -124,7 +124,7 @@ public class FollowCam : MonoBehaviour {
 				}
 				else
 				{
-					goingBackwards = ((currentX - forwardX) > 4);
+					goingBackwards = ((currentX - forwardX) <= 4);
 				}
 			}
 		}

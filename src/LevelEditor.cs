@@ -119,6 +119,7 @@ public class LevelEditor : MonoBehaviour
 		if (showFileField)
 		{
 			Rect txtName = new Rect(Screen.width * 0.3f, Screen.height * 0.15f, Screen.width * 0.3f, Screen.height * 0.15f);
+			GUI.SetNextControlName("filename");
 			fileName = GUI.TextField(txtName, fileName, 25);
 			GUI.FocusControl("filename");
 			
@@ -352,7 +353,7 @@ public class LevelEditor : MonoBehaviour
 				
 				Vector3 bpos = handle.Composite.transform.position;
 				Destroy(handle.Composite);
-				AddComposite("box", new string[] { scale.ToString(), "ignored", Utils.ToParsableString(bpos) });
+				AddComposite("box", new string[] { scale.ToString(Utils.EN_US), "ignored", Utils.ToParsableString(bpos) });
 				RemoveEditHandle(handle);
 				
 				break;
@@ -366,7 +367,7 @@ public class LevelEditor : MonoBehaviour
 				
 				Vector3 ppos = handle.Composite.transform.position;
 				Destroy(handle.Composite);
-				AddComposite("pipe", new string[] { pScale.ToString(), "ignored", Utils.ToParsableString(ppos) });
+				AddComposite("pipe", new string[] { pScale.ToString(Utils.EN_US), "ignored", Utils.ToParsableString(ppos) });
 				RemoveEditHandle(handle);
 				
 				break;
@@ -411,8 +412,7 @@ public class LevelEditor : MonoBehaviour
 			
 			case EditorButton.zombie:
 				int ztype = handle.Composite.GetComponent<Zombie>().ZombieType;
-				// The zombie type cycles 0..8 here, but EditHandleToString saves ZombieType % 8,
-				// so type 8 is stored as 0.
+				// The zombie type cycles 0..8 here, as EditHandleToString saves it.
 				ztype = (ztype + 1) % 9;
 				Vector3 zpos = handle.Composite.transform.position;
 				Destroy(handle.Composite);
@@ -575,6 +575,11 @@ public class LevelEditor : MonoBehaviour
 			EditTerrainPoint(eh, true);
 			break;
 			
+		case EditorButton.offsetseesaw:
+		case EditorButton.offsetseesawauto:
+			eh.Composite.transform.position = ActiveHandle.position + new Vector3(0f, 4f, 0f);
+			break;
+			
 		default:
 			eh.Composite.transform.position = ActiveHandle.position;
 			break;				
@@ -686,7 +691,7 @@ public class LevelEditor : MonoBehaviour
 		if (eh != null)
 		{
 			if (IsTerrain(eh.CompositeType)) { EditTerrainPoint(eh, false); }
-			else
+			else if (eh.CompositeType != EditorButton.origin)
 			{
 				editHandles.Remove(eh.gameObject);
 				Destroy(eh.Composite);
@@ -725,7 +730,7 @@ public class LevelEditor : MonoBehaviour
 			break;
 			
 		case EditorButton.fire:
-			if (ActiveHandle == null)
+			if (ActiveHandle == null || !IsTerrain(ActiveHandle.GetComponent<EditHandle>().CompositeType))
 			{
 				Vector2 pt2 = new Vector2(pt.x + 4f, pt.y);
 				AddComposite("terrainFire", new string[] { Utils.ToParsableString(pt), Utils.ToParsableString(pt2), string.Empty });
@@ -742,7 +747,7 @@ public class LevelEditor : MonoBehaviour
 			break;
 			
 		case EditorButton.ice:
-			if (ActiveHandle == null)
+			if (ActiveHandle == null || !IsTerrain(ActiveHandle.GetComponent<EditHandle>().CompositeType))
 			{
 				Vector2 pt2 = new Vector2(pt.x + 4f, pt.y);
 				AddComposite("terrainIce", new string[] { Utils.ToParsableString(pt), Utils.ToParsableString(pt2), string.Empty });
@@ -789,7 +794,7 @@ public class LevelEditor : MonoBehaviour
 			break;
 			
 		case EditorButton.terrain:
-			if (ActiveHandle == null)
+			if (ActiveHandle == null || !IsTerrain(ActiveHandle.GetComponent<EditHandle>().CompositeType))
 			{
 				Vector2 pt2 = new Vector2(pt.x + 4f, pt.y);
 				AddComposite("terrain", new string[] { Utils.ToParsableString(pt), Utils.ToParsableString(pt2), string.Empty });
@@ -889,7 +894,7 @@ public class LevelEditor : MonoBehaviour
 			break;
 			
 		case "box":
-			float bsize = float.Parse(data[0]);
+			float bsize = float.Parse(data[0], Utils.EN_US);
 			Vector2 bpt = Utils.ToVector2(data[2]);
 			GameObject box = (GameObject)Instantiate(boxPrefab, new Vector3(bpt.x, bpt.y, 0f), Quaternion.identity);
 			float bs = bsize / 0.5f;
@@ -899,7 +904,7 @@ public class LevelEditor : MonoBehaviour
 			break;
 			
 		case "pipe":
-			float pSize = float.Parse(data[0]);
+			float pSize = float.Parse(data[0], Utils.EN_US);
 			Vector2 ppt = Utils.ToVector2(data[2]);
 			float ps = pSize / 2.375f;	// default orig is 2.375f
 			GameObject pipe = (GameObject)Instantiate(pipePrefab, new Vector3(ppt.x, ppt.y, 0f), Quaternion.identity);
@@ -950,6 +955,7 @@ public class LevelEditor : MonoBehaviour
 			txtMesh.text = (isGraffitied) ? data[1].ToUpper() : data[1];
 			
 			sprite.transform.localScale = new Vector3(1f, bounds.y * 0.9f, 1f);
+			AddEditHandle(sign, signPt, EditorButton.sign);
 			break;
 			
 		case "gascan":
@@ -1076,17 +1082,22 @@ public class LevelEditor : MonoBehaviour
 			return seg;
 			
 		case EditorButton.box:
-			return string.Format("{0}:{1}|ignored|{2}\n", eh.CompositeType.ToString(), eh.Composite.transform.localScale.x * 0.5f, Utils.ToParsableString(eh.transform.position));
+			return string.Format(Utils.EN_US, "{0}:{1}|ignored|{2}\n", eh.CompositeType.ToString(), eh.Composite.transform.localScale.x * 0.5f, Utils.ToParsableString(eh.transform.position));
 			
 		case EditorButton.pipe:
-			return string.Format("{0}:{1}|ignored|{2}\n",
+			return string.Format(Utils.EN_US, "{0}:{1}|ignored|{2}\n",
 				eh.CompositeType.ToString(),
 				eh.Composite.transform.localScale.x * 2.375f,
 				Utils.ToParsableString(eh.transform.position));
 			
 		case EditorButton.zombie:
 			Zombie z = eh.Composite.GetComponent<Zombie>();
-			return string.Format("{0}:{1}|{2}\n", eh.CompositeType.ToString(), Utils.ToParsableString(eh.transform.position), z.ZombieType % 8);
+			return string.Format("{0}:{1}|{2}\n", eh.CompositeType.ToString(), Utils.ToParsableString(eh.transform.position), z.ZombieType % 9);
+			
+		case EditorButton.sign:
+			tk2dTextMesh t = eh.Composite.GetComponent<tk2dTextMesh>();
+			bool poster = t.font == (Resources.Load("Fonts/Graffitidata") as GameObject).GetComponent<tk2dFontData>();
+			return string.Format("{0}:{1}|{2}|{3}\n", eh.CompositeType.ToString(), Utils.ToParsableString(eh.transform.position), t.text, poster);
 			
 		default:
 			return string.Format("{0}:{1}\n", eh.CompositeType.ToString(), Utils.ToParsableString(eh.transform.position));
@@ -1110,7 +1121,7 @@ public class LevelEditor : MonoBehaviour
 		// Preamble fields: name, background index, time, origin position, version, and an optional
 		// target time as field 6.
 		string[] preamble = trackData[0].Split('|');
-		if (preamble.Length >= 6) { Scorer.targetTime = float.Parse(preamble[5]); }
+		if (preamble.Length >= 6) { Scorer.targetTime = float.Parse(preamble[5], Utils.EN_US); }
 		
 		Vector2 originPos = Utils.ToVector2(preamble[3]);
 		origin = ((GameObject)Instantiate(originPrefab, new Vector3(originPos.x, originPos.y, 0f), Quaternion.identity)).GetComponent<Origin>();
@@ -1209,8 +1220,7 @@ public class LevelEditor : MonoBehaviour
 	{
 		Vector2 opt2 = Utils.ToVector2(data[0]);
 		// The visual is placed 4 units above the stored point, while the handle stays on the
-		// stored point itself. MoveComposite later puts the composite at the handle position,
-		// which drops that offset.
+		// stored point itself. MoveComposite keeps that offset.
 		GameObject offsetSeeSaw = (GameObject)Instantiate(offsetSeeSawPrefab, new Vector3(opt2.x, opt2.y + 4, 0f), Quaternion.identity);
 		HingeJoint2D ohingeMotor = offsetSeeSaw.GetComponent<HingeJoint2D>();
 		ohingeMotor.enabled = false;

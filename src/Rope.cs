@@ -48,6 +48,8 @@ public class Rope : MonoBehaviour
         // With no connected body the anchor is a world point, pinning the first segment to the
         // root.
         joint.connectedBody = null;
+        // The first link hangs at the root, so its distance from the root stays 0.
+        segment.GetComponent<RopeSegment>().rootPos = s_pos;
         // With numSegments of 1 or less the loop adds nothing.
         GameObject last_seg = segment;
 

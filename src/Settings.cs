@@ -115,7 +115,7 @@ public class Settings
 		bool newHighScore = false;
 
 		// Stored as "points,stars,time". Reading it back depends on this exact comma order.
-		string value = String.Format("{0},{1},{2}", points, stars, time);
+		string value = String.Format(Utils.EN_US, "{0},{1},{2}", points, stars, time);
 
 		Utils.Log(string.Format("Recording {0} : {1}", track, value));
 		int trackIndex = GetScoreIndex(track);
@@ -159,7 +159,7 @@ public class Settings
 			string currentValue = _scores[trackIndex].Value;
 			string[] lastScore = currentValue.Split(',');
 			int lastPoints = int.Parse(lastScore[0]);
-			float lastTime = float.Parse(lastScore[2]);
+			float lastTime = float.Parse(lastScore[2], Utils.EN_US);
 			if (points > lastPoints || (points == lastPoints && time < lastTime))
 			{ 
 				newHighScore = true;
@@ -196,7 +196,7 @@ public class Settings
 			string[] lastScore = value.Split(',');
 			points = int.Parse(lastScore[0]);
 			stars = int.Parse(lastScore[1]);
-			time = float.Parse(lastScore[2]);
+			time = float.Parse(lastScore[2], Utils.EN_US);
 		}
 
 		return (index > -1);

@@ -147,7 +147,8 @@ public class Thumbstick : MonoBehaviour
         int riderPosIndex = ((int)(indexAngle / 90));
 
         //***Calculate spinDirection (Wheelie control)
-        changeInAngle = indexAngle - lastAngle;
+        // Wrapped into -180..180, so crossing the 0/360 angle gives the small change, not about 340.
+        changeInAngle = (indexAngle - lastAngle + 540) % 360 - 180;
         // Tiny angle jitter below 0.05 degrees leaves spin and lastAngle unchanged.
         if(Math.Abs(changeInAngle) > .05f)
         {
@@ -175,9 +176,9 @@ public class Thumbstick : MonoBehaviour
 
         //Edge case, changing through the 0 (northeast) angle
         if(currentAngle < 90 && lastAngle > 270)
-            change = -(lastAngle + (360 - currentAngle));
-        else if(lastAngle < 90 && currentAngle > 270)
             change = currentAngle + (360 - lastAngle);
+        else if(lastAngle < 90 && currentAngle > 270)
+            change = -(lastAngle + (360 - currentAngle));
 
         Utils.Log(string.Format("currentAngle: {0}, lastAngle:{1}, change: {2}", currentAngle, lastAngle, change));
 

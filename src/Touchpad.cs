@@ -85,6 +85,8 @@ public class Touchpad : MonoBehaviour
             startTouch = endTouch = Vector2.zero;
 
         }
+        else if(!startTouchZone)
+            startTouch = Vector2.zero;
     }
 
     public Vector2 TrackballVelocity

@@ -194,7 +194,9 @@ public class TrackManager : MonoBehaviour
 	{
 		if(world == CustomWorld)
 		{
-			return _worlds[world].Count();
+			// No custom files leave the world null: none unlocked.
+			var custom = GetTrackAssetsForWorld(world);
+			return custom == null ? 0 : custom.Length;
 		}
 		int completedInprevWorlds = 0;
 		for(int i = 0; i < world; i++)

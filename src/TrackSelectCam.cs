@@ -99,7 +99,7 @@ public class TrackSelectCam : MonoBehaviour
 		var bannerSize = Screen.height*.22f/scaleFactor;
 		// The banner sits at 85% of the screen height. Subtracting origin.y undoes the scroll
 		// translation so it stays fixed.
-		var bannerRect = new Rect(-margin*scaleFactor, Screen.height*.85f/scaleFactor - origin.y/scaleFactor, Screen.width/scaleFactor, bannerSize);
+		var bannerRect = new Rect(-margin/scaleFactor, Screen.height*.85f/scaleFactor - origin.y/scaleFactor, Screen.width/scaleFactor, bannerSize);
 		var bannerMid = bannerRect.height*.8f;
 		var backRect = new Rect(margin, Screen.height*.85f/scaleFactor - origin.y/scaleFactor, bannerMid, bannerMid);
 
@@ -125,7 +125,7 @@ public class TrackSelectCam : MonoBehaviour
 			var scrollHeight = rows * buttonHeight * scaleFactor + (rows + 1) * margin * scaleFactor;
 			// minY is the furthest upward scroll that keeps the last row above the banner. It is 0
 			// when everything fits.
-			minY = Mathf.Min(0, -(int)(scrollHeight - Screen.height + bannerSize));
+			minY = Mathf.Min(0, -(int)(scrollHeight - Screen.height + bannerSize*scaleFactor));
 			
 			/* Toolbar and Back button*/
 			DrawToolbar(bannerRect, backRect, toolbarRect, currentWorld);

@@ -149,7 +149,7 @@ public class Zombie : MonoBehaviour
 		Utils.Scorer.AddScore("Zombie Kill", 1000, ScoreType.zombie);
 		zombieParts[5].GetComponent<ParticleSystem>().Play();
 
-		if (this.ZombieType != 1)
+		if (this.ZombieType == 1)
 		{
 			jetpack.GetComponent<ParticleSystem>().Stop();
 		}

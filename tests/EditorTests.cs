@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -56,6 +57,43 @@ public class EditorTests
             Assert.DoesNotContain("box(Clone)", g.Do("tap 500 350", "tap 500 350"));
             // The terrain's end point: one point left is no terrain, so only the origin's handle stays.
             Assert.Contains("editHandle(Clone) [editHandle] @360,300", g.Do("wait 0.5", "tap 600 240", "tap 600 240"));
+        }
+    }
+
+    [Fact]
+    public void TheOriginOutlivesADoubleTapAndWhileItIsSelectedATapStartsANewTerrain()
+    {
+        using (var g = Editor())
+        {
+            Assert.Contains("origin(Clone) [origin] @400,270", g.Do("tap 400 270", "tap 400 270"));
+            Assert.Contains("terrain(Clone) steel <steelCustom> 300,305 to 420,350", g.Do("wait 0.5", "tap 400 270", "wait 0.5", "tap 300 350"));
+        }
+    }
+
+    [Fact]
+    public void ACustomTrackEditedAndSavedInACommaCultureKeepsItsSignsAndSizes()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        using (var g = new Game())
+        {
+            File.WriteAllText(Path.Combine(g.Dir, "Sg.custom"), "Sg|0|1/1/2014|0,-2|1.0\nterrain:-20,0|40,0|\nsign:5,-4|Ride on|false\nsign:9,-4|Boo|true\nbox:1.5|ignored|20,-1\npipe:2.5|ignored|25,-1\n");
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                g.Start().Do(g.TapOn("playBtn"));
+                g.Do(g.TapOn("customWorld"));
+                g.Do(g.TapOn("\"Sg\""), "wait 0.1");
+                g.Do(g.TapOn("gripper"), "wait 0.5");
+                g.Do(g.TapOn("edit ["), "wait 0.1");
+                g.Do(g.TapOn("save ["));
+                g.Do(g.TapOn("\"Save\""));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            string[] lines = File.ReadAllLines(Path.Combine(g.Dir, "Sg.custom"));
+            Assert.Equal(new[] { "sign:5,-4|Ride on|False", "sign:9,-4|BOO|True", "box:1.5|ignored|20,-1", "pipe:2.5|ignored|25,-1" }, lines.Skip(2));
         }
     }
 

@@ -171,6 +171,17 @@ public class PlayTests
     }
 
     [Fact]
+    public void TheRopesTopLinkHangsTheBikeFromTheRopesRoot()
+    {
+        using (var g = Play())
+        {
+            g.Do("wait 0.5", "place frame 99.4 14.4", "wait 0.1");
+            Assert.True(RopeSegment.ConnectedToRope);
+            Assert.Equal(new Vector2(100f, 15f), GameObject.FindGameObjectWithTag("frame").GetComponent<DistanceJoint2D>().connectedAnchor);
+        }
+    }
+
+    [Fact]
     public void ThrottleButtonStartsTheClockAndAnUpwardStrokeOnTheThumbstickLifts()
     {
         using (var g = Play())
@@ -179,6 +190,12 @@ public class PlayTests
             string[] stick = g.TapOn("thumbstick").Split(' ');
             g.Do("place frame 5 1");
             Assert.Matches(@"rider pose -1 -> 1 -> -1, bike velocity \(0\.0, [5-9]\.", g.Do($"drag {stick[1]} {stick[2]} {stick[1]} {int.Parse(stick[2]) + 90}"));
+        }
+        using (var g = Play())
+        {
+            // From right of the stick to below it, through the angle 0: a forward spin.
+            int x = int.Parse(g.TapOn("thumbstick").Split(' ')[1]), y = int.Parse(g.TapOn("thumbstick").Split(' ')[2]);
+            Assert.Matches(@"rider pose -1 -> 0 -> -1, .* angular velocity -[1-9]", g.Do("place frame 10 6", $"drag {x + 30} {y} {x} {y - 30}"));
         }
     }
 }

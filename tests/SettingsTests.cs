@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,21 @@ public class SettingsTests
             Assert.Equal(2, Settings.Instance.NumUnlockedBikes);
             Assert.False(Settings.Instance.IsBikeSkinLocked(1));
             Assert.True(Settings.Instance.IsBikeSkinLocked(2));
+
+            // Scores are kept in the same form whatever the culture: a better time is a new best.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Level.CurrentLevel = Track("T9");
+                Assert.True(Settings.Instance.RecordScore("T9", 1009, 2, 12.25f));
+                Assert.True(Settings.Instance.GetScore("T9", out points, out stars, out time));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(12.25f, time);
         }
     }
 }

@@ -175,5 +175,10 @@ namespace UnityEngine
         public static void FocusControl(string name)
         {
         }
+
+        /// <summary>Names the next control for FocusControl; the one text field needs no name.</summary>
+        public static void SetNextControlName(string name)
+        {
+        }
     }
 }
