@@ -83,7 +83,7 @@ public class Toolbar : MonoBehaviour
         {
             lastTouch = touches[0].position;
 
-            // Hidden buttons still take part in hit tests here; only renderers were disabled.
+            // Hidden buttons take no part: PointIsOverObject skips a disabled renderer.
             wasHandled = Utils.PointIsOverObject(uiCam, lastTouch, resetBtn) ||
                          Utils.PointIsOverObject(uiCam, lastTouch, skinBikeBtn) ||
                          Utils.PointIsOverObject(uiCam, lastTouch, skinRiderBtn) ||
