@@ -194,7 +194,8 @@ public class PlayTests
         using (var g = Play())
         {
             // From right of the stick to below it, through the angle 0: a forward spin.
-            int x = int.Parse(g.TapOn("thumbstick").Split(' ')[1]), y = int.Parse(g.TapOn("thumbstick").Split(' ')[2]);
+            string[] stick = g.TapOn("thumbstick").Split(' ');
+            int x = int.Parse(stick[1]), y = int.Parse(stick[2]);
             Assert.Matches(@"rider pose -1 -> 0 -> -1, .* angular velocity -[1-9]", g.Do("place frame 10 6", $"drag {x + 30} {y} {x} {y - 30}"));
         }
     }
