@@ -397,18 +397,7 @@ namespace UnityEngine
         /// <summary>Enabled colliders on live active objects, in the order the objects were made.</summary>
         internal static List<Collider2D> Colliders()
         {
-            var list = new List<Collider2D>();
-            foreach (GameObject go in Engine.LiveObjects())
-            {
-                if (!go.activeInHierarchy)
-                    continue;
-                foreach (Collider2D col in go.GetComponents<Collider2D>())
-                {
-                    if (col.enabled)
-                        list.Add(col);
-                }
-            }
-            return list;
+            return Engine.LiveEnabled<Collider2D>();
         }
     }
 
@@ -730,7 +719,7 @@ namespace UnityEngine
         static HashSet<(Rigidbody2D, Rigidbody2D)> PhysicsJointedBodies()
         {
             var set = new HashSet<(Rigidbody2D, Rigidbody2D)>();
-            foreach (Joint2D joint in LiveJoints())
+            foreach (Joint2D joint in LiveEnabled<Joint2D>())
             {
                 Rigidbody2D own = joint.gameObject.GetComponent<Rigidbody2D>();
                 if (own == null || joint.connectedBody == null)
@@ -741,18 +730,18 @@ namespace UnityEngine
             return set;
         }
 
-        /// <summary>Enabled joints on live active objects.</summary>
-        internal static List<Joint2D> LiveJoints()
+        /// <summary>Enabled components of type T (joints, colliders) on live active objects.</summary>
+        internal static List<T> LiveEnabled<T>() where T : Behaviour
         {
-            var list = new List<Joint2D>();
+            var list = new List<T>();
             foreach (GameObject go in LiveObjects())
             {
                 if (!go.activeInHierarchy)
                     continue;
-                foreach (Joint2D joint in go.GetComponents<Joint2D>())
+                foreach (T component in go.GetComponents<T>())
                 {
-                    if (joint.enabled)
-                        list.Add(joint);
+                    if (component.enabled)
+                        list.Add(component);
                 }
             }
             return list;
@@ -827,7 +816,7 @@ namespace UnityEngine
         // from the target's own hierarchy, its parents, and bodies held to the world.
         static List<GameObject> JointedObjects(GameObject target)
         {
-            List<Joint2D> joints = Engine.LiveJoints();
+            List<Joint2D> joints = Engine.LiveEnabled<Joint2D>();
             var bodies = new List<Rigidbody2D>();
             var queue = new Queue<GameObject>();
             var seen = new HashSet<GameObject> { target };
