@@ -49,6 +49,15 @@ public class LevelComplete : MonoBehaviour
 
 	private tk2dSprite background;
 
+	// The ad handlers added, so that OnDestroy takes them off the static ad events again.
+	private Action<string, bool> adEngaged;
+
+	private Action<string, Exception, string> adError;
+
+	private Action<string> adRefreshed;
+
+	private Action<string> adLoaded;
+
 	public static string BackgroundName
 	{
 		get
@@ -92,19 +101,19 @@ public class LevelComplete : MonoBehaviour
 
 	private void AdSetup()
 	{
-		WinPhoneAd.adIsEngagedChangedEvent += delegate(string adUnitId, bool isEngaged)
+		WinPhoneAd.adIsEngagedChangedEvent += adEngaged = delegate(string adUnitId, bool isEngaged)
 		{
 			Debug.Log(adUnitId + " isEngaged: " + isEngaged);
 		};
-		WinPhoneAd.adErrorOccurredEvent += delegate(string adUnitId, Exception exc, string code)
+		WinPhoneAd.adErrorOccurredEvent += adError = delegate(string adUnitId, Exception exc, string code)
 		{
 			Debug.Log(adUnitId + " adErrorOccurredEvent: " + exc.Message + ", code: " + code);
 		};
-		WinPhoneAd.adRefreshedEvent += delegate(string adUnitId)
+		WinPhoneAd.adRefreshedEvent += adRefreshed = delegate(string adUnitId)
 		{
 			Debug.Log(adUnitId + " adRefreshed");
 		};
-		WinPhoneAd.adLoadedEvent += delegate(string adUnitId)
+		WinPhoneAd.adLoadedEvent += adLoaded = delegate(string adUnitId)
 		{
 			Debug.Log(adUnitId + " adLoadedEvent");
 		};
@@ -119,6 +128,14 @@ public class LevelComplete : MonoBehaviour
 			margins = new RectOffset(0, 0, 0, 0)
 		};
 		WinPhoneAd.createAdControl(winPhoneAdConfig);
+	}
+
+	private void OnDestroy()
+	{
+		WinPhoneAd.adIsEngagedChangedEvent -= adEngaged;
+		WinPhoneAd.adErrorOccurredEvent -= adError;
+		WinPhoneAd.adRefreshedEvent -= adRefreshed;
+		WinPhoneAd.adLoadedEvent -= adLoaded;
 	}
 
 	private System.Collections.IEnumerator FadeIn()

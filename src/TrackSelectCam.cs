@@ -33,6 +33,11 @@ public class TrackSelectCam : MonoBehaviour
 	private int minY;
 	private bool mouseDown;
 	private MouseAsTouch? lastTouchDown;
+	// The ad handlers added, so that OnDestroy takes them off the static ad events again.
+	private System.Action<string, bool> adEngaged;
+	private System.Action<string, System.Exception, string> adError;
+	private System.Action<string> adRefreshed;
+	private System.Action<string> adLoaded;
 
 	public tk2dSprite background;
 	public tk2dTextMesh emptyTrackMsg;
@@ -51,19 +56,19 @@ public class TrackSelectCam : MonoBehaviour
 	void AdSetup()
 	{
 		// Listen to all impression-related events
-		WinPhoneAd.adIsEngagedChangedEvent += ( adUnitId, isEngaged ) =>
+		WinPhoneAd.adIsEngagedChangedEvent += adEngaged = ( adUnitId, isEngaged ) =>
 		{
 			Debug.Log( adUnitId + " isEngaged: " + isEngaged );
 		};
-		WinPhoneAd.adErrorOccurredEvent += ( adUnitId, exc, code ) =>
+		WinPhoneAd.adErrorOccurredEvent += adError = ( adUnitId, exc, code ) =>
 		{
 			Debug.Log( adUnitId + " adErrorOccurredEvent: " + exc.Message + ", code: " + code );
 		};
-		WinPhoneAd.adRefreshedEvent += ( adUnitId ) =>
+		WinPhoneAd.adRefreshedEvent += adRefreshed = ( adUnitId ) =>
 		{
 			Debug.Log( adUnitId + " adRefreshed" );
 		};
-		WinPhoneAd.adLoadedEvent += ( adUnitId ) =>
+		WinPhoneAd.adLoadedEvent += adLoaded = ( adUnitId ) =>
 		{
 			Debug.Log( adUnitId + " adLoadedEvent" );
 		};
@@ -81,6 +86,14 @@ public class TrackSelectCam : MonoBehaviour
 			margins = new RectOffset(margins, 0, 0, 0 )
 		};
 		WinPhoneAd.createAdControl( config );
+	}
+
+	void OnDestroy()
+	{
+		WinPhoneAd.adIsEngagedChangedEvent -= adEngaged;
+		WinPhoneAd.adErrorOccurredEvent -= adError;
+		WinPhoneAd.adRefreshedEvent -= adRefreshed;
+		WinPhoneAd.adLoadedEvent -= adLoaded;
 	}
 
 	void OnGUI()
