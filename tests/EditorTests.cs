@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 12 (the Editor). The editor camera shows 30 px per unit: the new track's
+/// <summary>The Editor. Its camera shows 30 px per unit: the new track's
 /// origin handle at 400,270, its terrain from 100,240 to 700,240. Two taps in a row at the same
 /// point within 0.4 s make a double tap, so other taps there wait 0.5 s first.</summary>
 public class EditorTests

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-/// <summary>Job 16: the example runs each component that no scene uses and tells what it did.</summary>
+/// <summary>The example runs each component that no scene uses and tells what it did.</summary>
 public class ExampleTests
 {
     [Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 13, 12 and 6: the shared tracks and the global rank, through KiiManager and the
+/// <summary>The shared tracks and the global rank, through KiiManager and the
 /// Kii stand-in's folder ("kii" under the test's persistentDataPath); and GetRank's rule.</summary>
 public class KiiTests
 {

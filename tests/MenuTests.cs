@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The menu screens (jobs 1, 2, 3, 8, 9, 10, 11, 14, 15), driven through the player.</summary>
+/// <summary>The menu screens, driven through the player.</summary>
 public class MenuTests
 {
     // Scenes that other parts build stand here as a bare camera: these tests see only that the

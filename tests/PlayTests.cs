@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 4, 5 and 15 (PlayTrack) and the rules they rest on. `place` stands in for the
+/// <summary>The PlayTrack scene and the rules they rest on. `place` stands in for the
 /// bike's motion: on the default track (City 1) the ground is at y 0 (the bike stands on it with the frame
 /// at y 1), the zombie at x 30, fire from 50 to 60, the gascan at 190.</summary>
 public class PlayTests

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 6 and 7 (LevelComplete, EndOfWorld) and the score rules they rest on.</summary>
+/// <summary>The results screens (LevelComplete, EndOfWorld) and the score rules they rest on.</summary>
 public class ResultTests
 {
     static TrackAsset City(int i)
