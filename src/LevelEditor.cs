@@ -89,7 +89,6 @@ public class LevelEditor : MonoBehaviour
 	private bool canMoveSelected = false;
 	
 	private string _nextScene = string.Empty;
-	private static Dictionary<string, int> ce;
 	
 	void Start()
 	{
@@ -375,11 +374,11 @@ public class LevelEditor : MonoBehaviour
 			case EditorButton.bridge:
 				int numSegments = handle.Composite.GetComponent<Bridge>().numSegments;
 				numSegments += deltaLength > 0 ? -1 : 1;
-				int clampedseg = (int)Mathf.Clamp(numSegments, 5, 40);
+				int clampedseg = Mathf.Clamp(numSegments, 5, 40);
 				
-				Vector3 broken = handle.Composite.transform.position;
+				Vector3 brpos = handle.Composite.transform.position;
 				Destroy(handle.Composite);
-				AddComposite("bridge", new string[] { clampedseg.ToString(), Utils.ToParsableString(broken)});
+				AddComposite("bridge", new string[] { clampedseg.ToString(), Utils.ToParsableString(brpos)});
 				RemoveEditHandle(handle);
 				
 				break;
@@ -387,7 +386,7 @@ public class LevelEditor : MonoBehaviour
 			case EditorButton.rope:
 				int ropeSegs = handle.Composite.GetComponent<Rope>().numSegments;
 				ropeSegs += deltaLength > 0 ? -1 : 1;
-				int clampedRopeSegs = (int)Mathf.Clamp(ropeSegs, 8, 40);
+				int clampedRopeSegs = Mathf.Clamp(ropeSegs, 8, 40);
 				
 				Vector3 rpos = handle.Composite.transform.position;
 				Destroy(handle.Composite);
@@ -622,9 +621,9 @@ public class LevelEditor : MonoBehaviour
 		// create new object
 		if (del.Count > 1)
 		{
-			TerrainType type = (TerrainType)((eh.CompositeType == EditorButton.terrain) ? TerrainType.steel
+			TerrainType type = (eh.CompositeType == EditorButton.terrain) ? TerrainType.steel
 				: eh.CompositeType == EditorButton.fire ? TerrainType.fire
-				: TerrainType.ice);
+				: TerrainType.ice;
 			
 			CreateTerrain(del.ToArray(), type, (move) ? oldPt : null);
 		}
@@ -652,7 +651,7 @@ public class LevelEditor : MonoBehaviour
 			RemoveEditHandle(Utils.ToParsableString(v));
 		}
 		
-		Vector2? newPt = (Vector2?)pt;
+		Vector2? newPt = pt;
 		del.Add(pt);
 		
 		// remove old terrain from dictionary and scene
@@ -660,9 +659,9 @@ public class LevelEditor : MonoBehaviour
 		Destroy(eh.Composite);
 		
 		// create new object
-		TerrainType type = (TerrainType)((eh.CompositeType == EditorButton.terrain) ? TerrainType.steel
+		TerrainType type = (eh.CompositeType == EditorButton.terrain) ? TerrainType.steel
 				: eh.CompositeType == EditorButton.fire ? TerrainType.fire
-				: TerrainType.ice);
+				: TerrainType.ice;
 		
 		CreateTerrain(del.ToArray(), type, newPt);
 	}
@@ -852,7 +851,7 @@ public class LevelEditor : MonoBehaviour
 			Vector2 pt3 = Utils.ToVector2(data[1]);
 			GameObject vine = (GameObject)Instantiate(swingPrefab, new Vector3(pt3.x, pt3.y, 0f), Quaternion.identity);
 			Transform seat = vine.transform.GetChild(0);
-			seat.localScale = new Vector3(1f, (float)vineLen, 1f);
+			seat.localScale = new Vector3(1f, vineLen, 1f);
 			seat.GetComponent<Rigidbody2D>().angularDrag = 100000f;
 			AddEditHandle(vine, pt3, EditorButton.swing);
 			break;
@@ -950,11 +949,11 @@ public class LevelEditor : MonoBehaviour
 				sprite.color = Color.white;
 			}
 			
-			Vector3 bounds
+			Vector3 size
 				= txtMesh.GetEstimatedMeshBoundsForString(data[1]).size;
 			txtMesh.text = (isGraffitied) ? data[1].ToUpper() : data[1];
 			
-			sprite.transform.localScale = new Vector3(1f, bounds.y * 0.9f, 1f);
+			sprite.transform.localScale = new Vector3(1f, size.y * 0.9f, 1f);
 			AddEditHandle(sign, signPt, EditorButton.sign);
 			break;
 			
@@ -1032,7 +1031,7 @@ public class LevelEditor : MonoBehaviour
 		string path = EditLevelAsset.IsCustom ? EditLevelAsset.Path :
 			string.Format("{0}/{1}.{2}", Settings.Instance.CustomTracksSaveDir, EditLevelAsset.DisplayName, TrackManager.CustomTrackExt);
 		
-		string fileNameSuffix = EditLevelAsset.DisplayName;
+		string trackName = EditLevelAsset.DisplayName;
 		
 		continueWithSave = true;
 		if (!userNamed)
@@ -1040,11 +1039,11 @@ public class LevelEditor : MonoBehaviour
 			TouchScreenKeyboard.hideInput = true;
 			_nextScene = nextScene;
 			showFileField = true;
-			fileName = fileNameSuffix;
+			fileName = trackName;
 		}
 		else
 		{
-			WriteToFile(nextScene, fileNameSuffix);
+			WriteToFile(nextScene, trackName);
 		}
 	}
 	
@@ -1078,8 +1077,7 @@ public class LevelEditor : MonoBehaviour
 			
 		case EditorButton.swing:
 			Transform seat = eh.Composite.transform.GetChild(0);
-			string seg = string.Format("{0}:{1}|{2}\n", eh.CompositeType.ToString(), seat.localScale.y, Utils.ToParsableString(eh.transform.position));
-			return seg;
+			return string.Format("{0}:{1}|{2}\n", eh.CompositeType.ToString(), seat.localScale.y, Utils.ToParsableString(eh.transform.position));
 			
 		case EditorButton.box:
 			return string.Format(Utils.EN_US, "{0}:{1}|ignored|{2}\n", eh.CompositeType.ToString(), eh.Composite.transform.localScale.x * 0.5f, Utils.ToParsableString(eh.transform.position));
@@ -1126,7 +1124,7 @@ public class LevelEditor : MonoBehaviour
 		Vector2 originPos = Utils.ToVector2(preamble[3]);
 		origin = ((GameObject)Instantiate(originPrefab, new Vector3(originPos.x, originPos.y, 0f), Quaternion.identity)).GetComponent<Origin>();
 		origin.isEditing = true;
-		AddEditHandle(origin.gameObject, (Vector2)origin.transform.position, EditorButton.origin);
+		AddEditHandle(origin.gameObject, origin.transform.position, EditorButton.origin);
 		
 		int bgIdx = int.Parse(preamble[1]) + 1; // bgIdx 0 is foreback0/backback0
 		SetupBackground(bgIdx);
@@ -1166,10 +1164,10 @@ public class LevelEditor : MonoBehaviour
 		{
 			tk2dSprite sprite = backChild.GetChild(i).GetComponent<tk2dSprite>();
 			
-			string spriteSuffix = string.Format("{0}ForeBack{1}", wPrefix, Mathf.Abs(Level.backgroundSeq[bgIdx+i]));
+			string spriteName = string.Format("{0}ForeBack{1}", wPrefix, Mathf.Abs(Level.backgroundSeq[bgIdx+i]));
 			bool flip = Level.backgroundSeq[bgIdx+i] < 0;
 			
-			sprite.SetSprite(backgroundSpriteCollections[currentWorld], spriteSuffix);
+			sprite.SetSprite(backgroundSpriteCollections[currentWorld], spriteName);
 			if (flip) { sprite.scale = new Vector3(-sprite.scale.x, sprite.scale.y, sprite.scale.z); }
 			
 			if (currentWorld == (int)World.space) { sprite.color = Color.black; }
@@ -1180,9 +1178,9 @@ public class LevelEditor : MonoBehaviour
 		{
 			tk2dSprite sprite = backChild.GetChild(i).GetComponent<tk2dSprite>();
 			
-			string spriteSuffix = string.Format("{0}ForeBack{1}", wPrefix, Mathf.Abs(Level.foregroundSeq[bgIdx+i]));
+			string spriteName = string.Format("{0}ForeBack{1}", wPrefix, Mathf.Abs(Level.foregroundSeq[bgIdx+i]));
 			bool flip = Level.foregroundSeq[bgIdx+i] < 0;
-			sprite.SetSprite(backgroundSpriteCollections[currentWorld], spriteSuffix);
+			sprite.SetSprite(backgroundSpriteCollections[currentWorld], spriteName);
 			
 			if (flip) { sprite.scale = new Vector3(-sprite.scale.x, sprite.scale.y, sprite.scale.z); }
 		}
@@ -1191,10 +1189,10 @@ public class LevelEditor : MonoBehaviour
 	
 	private void CreateSeeSaw(string[] data, bool useMotor)
 	{
-		Vector2 pt2 = Utils.ToVector2(data[0]);
-		GameObject seeSaw = (GameObject)Instantiate(seeSawPrefab, new Vector3(pt2.x, pt2.y, 0f), Quaternion.identity);
-		HingeJoint2D hingeMotor = seeSaw.GetComponent<HingeJoint2D>();
-		hingeMotor.enabled = false;
+		Vector2 pt = Utils.ToVector2(data[0]);
+		GameObject seeSaw = (GameObject)Instantiate(seeSawPrefab, new Vector3(pt.x, pt.y, 0f), Quaternion.identity);
+		HingeJoint2D hinge = seeSaw.GetComponent<HingeJoint2D>();
+		hinge.enabled = false;
 		seeSaw.GetComponent<Rigidbody2D>().isKinematic = true;
 		
 		if (TrackManager.currentWorld == (int)World.park)
@@ -1213,20 +1211,20 @@ public class LevelEditor : MonoBehaviour
 			child.GetComponent<Collider2D>().enabled = false;
 		}
 		
-		AddEditHandle(seeSaw, pt2, (useMotor) ? EditorButton.windmill : EditorButton.seesaw);
+		AddEditHandle(seeSaw, pt, (useMotor) ? EditorButton.windmill : EditorButton.seesaw);
 	}
 	
 	private void CreateOffsetSeeSaw(string[] data, bool useMotor)
 	{
-		Vector2 opt2 = Utils.ToVector2(data[0]);
+		Vector2 pt = Utils.ToVector2(data[0]);
 		// The visual is placed 4 units above the stored point, while the handle stays on the
 		// stored point itself. MoveComposite keeps that offset.
-		GameObject offsetSeeSaw = (GameObject)Instantiate(offsetSeeSawPrefab, new Vector3(opt2.x, opt2.y + 4, 0f), Quaternion.identity);
-		HingeJoint2D ohingeMotor = offsetSeeSaw.GetComponent<HingeJoint2D>();
-		ohingeMotor.enabled = false;
+		GameObject offsetSeeSaw = (GameObject)Instantiate(offsetSeeSawPrefab, new Vector3(pt.x, pt.y + 4, 0f), Quaternion.identity);
+		HingeJoint2D hinge = offsetSeeSaw.GetComponent<HingeJoint2D>();
+		hinge.enabled = false;
 		offsetSeeSaw.GetComponent<Rigidbody2D>().isKinematic = true;
 		
-		AddEditHandle(offsetSeeSaw, opt2, (useMotor) ? EditorButton.offsetseesawauto : EditorButton.offsetseesaw);
+		AddEditHandle(offsetSeeSaw, pt, (useMotor) ? EditorButton.offsetseesawauto : EditorButton.offsetseesaw);
 	}
 	
 	/// <summary>
@@ -1369,7 +1367,7 @@ public class LevelEditor : MonoBehaviour
 			go.GetComponent<Renderer>().sortingLayerName = sortingLayer;
 			go.GetComponent<Renderer>().sortingOrder = 5;
 			
-			Vector2 pt = pt1 + (dx * ((float)i / (float)nbr));
+			Vector2 pt = pt1 + (dx * ((float)i / nbr));
 			go.transform.position = pt;
 		}
 	}
