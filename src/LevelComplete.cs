@@ -64,8 +64,8 @@ public class LevelComplete : MonoBehaviour
 		{
 			// World 1 gives "Park", world 2 gives "Space", any other world adds nothing, e.g.
 			// world 2 with index 3 gives "levelCompleteSpace3".
-			string text = ((TrackManager.currentWorld != 1) ? ((TrackManager.currentWorld != 2) ? string.Empty : "Space") : "Park");
-			return "levelComplete" + text + (LevelComplete.backgroundIdx).ToString();
+			string worldName = TrackManager.currentWorld == (int)World.park ? "Park" : (TrackManager.currentWorld == (int)World.space ? "Space" : string.Empty);
+			return "levelComplete" + worldName + backgroundIdx;
 		}
 	}
 
@@ -75,10 +75,10 @@ public class LevelComplete : MonoBehaviour
 		// The name is read before the index advances, so this visit uses the current value and the
 		// next visit gets the following one.
 		background.SetSprite(BackgroundName);
-		LevelComplete.backgroundIdx++;
-		if (LevelComplete.backgroundIdx > 3)
+		backgroundIdx++;
+		if (backgroundIdx > 3)
 		{
-			LevelComplete.backgroundIdx = 1;
+			backgroundIdx = 1;
 		}
 		StartCoroutine(FadeIn());
 		trickScore.text = Scorer.TrickScore.ToString();
@@ -144,22 +144,21 @@ public class LevelComplete : MonoBehaviour
 		// 31 steps, roughly one second.
 		while (background.color.a < 1f)
 		{
-			float a = background.color.a;
 			Color color = background.color;
-			color.a = a + 0.033f;
+			color.a += 0.033f;
 			background.color = color;
 			yield return new WaitForSeconds(0.033f);
 		}
-		anim.SetBool("start", value: true);
+		anim.SetBool("start", true);
 		anim.SetBool("ImprovedResult", improvedResult);
 		if (Settings.Instance.BikeJustUnlocked)
 		{
-			newBike.GetComponent<Animator>().SetBool("NewBike", value: true);
+			newBike.GetComponent<Animator>().SetBool("NewBike", true);
 			newBikeFlag = true;
 		}
 		if (Settings.Instance.RiderJustUnlocked)
 		{
-			newRider.GetComponent<Animator>().SetBool("NewRider", value: true);
+			newRider.GetComponent<Animator>().SetBool("NewRider", true);
 			newRiderFlag = true;
 		}
 		if (Settings.Instance.TrickJustUnlocked)
@@ -168,7 +167,7 @@ public class LevelComplete : MonoBehaviour
 			// "tricks/4".
 			int idx = Settings.Instance.TricksPerformed - 1;
 			newTrick.SetSprite($"tricks/{idx}");
-			newTrick.GetComponent<Animator>().SetBool("NewTrick", value: true);
+			newTrick.GetComponent<Animator>().SetBool("NewTrick", true);
 			// Cleared here so the same unlock is not announced on the next results screen.
 			Settings.Instance.TrickJustUnlocked = false;
 			newTrickFlag = true;
@@ -189,7 +188,7 @@ public class LevelComplete : MonoBehaviour
 		{
 			globalRank.GetComponent<Renderer>().enabled = true;
 			string text = (rank + 1).ToString();
-			string newValue = "th";
+			string suffix = "th";
 			// Numbers whose tens digit is 1 (11, 12, 113) always take "th".
 			bool isTeen = text.Length >= 2 && text[text.Length - 2] == '1';
 			if (!isTeen)
@@ -197,17 +196,17 @@ public class LevelComplete : MonoBehaviour
 				switch (text[text.Length - 1])
 				{
 				case '1':
-					newValue = "st";
+					suffix = "st";
 					break;
 				case '2':
-					newValue = "nd";
+					suffix = "nd";
 					break;
 				case '3':
-					newValue = "rd";
+					suffix = "rd";
 					break;
 				}
 			}
-			text += newValue;
+			text += suffix;
 			globalRank.text = text;
 			rank = -1;
 		}
