@@ -42,8 +42,7 @@ public class Comic : MonoBehaviour {
             }
 			else 
             {
-                Touch t = Input.touches[i];
-				touches[i] = new MouseAsTouch(t);
+				touches[i] = new MouseAsTouch(Input.touches[i]);
 			}
 		}
 

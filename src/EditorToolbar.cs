@@ -90,15 +90,11 @@ public class EditorToolbar : MonoBehaviour
 																	// (EditorButton)3; int.Parse throws on anything
 																	// else.
 																	string sprite = selectedButton.GetCurrentSpriteDef().name;
-																	string i = sprite.Substring(sprite.IndexOf('/') + 1);
-																	int num = int.Parse(i);
-																	EditorButton button = (EditorButton) num;
-																	return button;
+																	return (EditorButton) int.Parse(sprite.Substring(sprite.IndexOf('/') + 1));
 																}
 																set
 																{
-																	string selected = "editorSheet/" + (int)value;
-																	SelectButton(selected);
+																	SelectButton("editorSheet/" + (int)value);
 																}
 															}
 		

@@ -68,7 +68,7 @@ public class Trackball : MonoBehaviour
 	public Vector2 TrackballVelocity
 	{
 		get {
-			return (Vector2)gameObject.GetComponent<Rigidbody>().angularVelocity;
+			return gameObject.GetComponent<Rigidbody>().angularVelocity;
 		}
 	}
 }
