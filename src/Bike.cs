@@ -318,14 +318,14 @@ public class Bike : MonoBehaviour
         return hitSomething;
     }
 
-    void SetSprite(string sprite, string name)
+    void SetSprite(string partTag, string name)
     {
-        var spriteGO = GameObject.FindGameObjectWithTag(sprite).GetComponent<tk2dSprite>();
+        var sprite = GameObject.FindGameObjectWithTag(partTag).GetComponent<tk2dSprite>();
         // An empty sprite name hides that part of the bike.
-        spriteGO.GetComponent<Renderer>().enabled = name.Length > 0;
+        sprite.GetComponent<Renderer>().enabled = name.Length > 0;
         if (name.Length > 0)
         {
-            spriteGO.SetSprite(name);
+            sprite.SetSprite(name);
         }
     }
 
@@ -367,11 +367,11 @@ public class Bike : MonoBehaviour
         GetComponent<Rigidbody2D>().mass = skin.Weight;
         Utils.Controls.BrakeIsReverse = skin.HasReverse;
 
-        var forkMotor2 = new JointMotor2D();
+        var frontAxleMotor = new JointMotor2D();
         // The front axle motor is what the brake drives. With reverse it spins at full speed;
         // without reverse, speed 0 and 1.5x torque make it hold the wheel as a brake.
-        forkMotor2.motorSpeed = skin.HasReverse ? skin.Speed : 0;
-        forkMotor2.maxMotorTorque = skin.Acceleration * (skin.HasReverse ? 1.0f : 1.5f);
-        frontwheelAxleJoint.motor = forkMotor2;
+        frontAxleMotor.motorSpeed = skin.HasReverse ? skin.Speed : 0;
+        frontAxleMotor.maxMotorTorque = skin.Acceleration * (skin.HasReverse ? 1.0f : 1.5f);
+        frontwheelAxleJoint.motor = frontAxleMotor;
     }
 }

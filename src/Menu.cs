@@ -80,7 +80,7 @@ public class Menu : MonoBehaviour
 
 	public bool ProcessTouch(int count, MouseAsTouch[] touches)
 	{
-		Boolean boolTouch = false;
+		bool didTouch = false;
 		// A position is kept only while exactly one finger is down. It is acted on in the first
 		// frame with no touches. Vector2.zero means no tap is pending.
 		if (count == 1)
@@ -97,12 +97,12 @@ public class Menu : MonoBehaviour
 				}
 				else if (((SpriteRenderer)playBtn.GetComponent<Renderer>()).color.a <= 0.5f)
 				{
-					int w;
-					Level.CurrentLevel = TrackManager.NextTrack(out w);
+					int nextWorld;
+					Level.CurrentLevel = TrackManager.NextTrack(out nextWorld);
 					Origin.showOriginAnimation = true;
 					// The out value picks the scene: 1 loads EndOfWorld, 2 loads BuyPro, and any
 					// other value loads PlayTrack.
-					ScreenLoader.LoadLevel(w == 1 ? "EndOfWorld" : (w == 2 ? "BuyPro" : "PlayTrack"));
+					ScreenLoader.LoadLevel(nextWorld == 1 ? "EndOfWorld" : (nextWorld == 2 ? "BuyPro" : "PlayTrack"));
 				}
 			}
 			else if (IsMainMenu && Utils.PointIsOverObject(uiCam, lastTouch, optionsBtn))
@@ -146,6 +146,6 @@ public class Menu : MonoBehaviour
 			// Cleared so that one release triggers one action.
 			lastTouch = Vector2.zero;
 		}
-		return boolTouch;
+		return didTouch;
 	}
 }
