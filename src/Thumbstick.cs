@@ -220,7 +220,7 @@ public class Thumbstick : MonoBehaviour
         }
         else if(deltaPosition.magnitude > 0)//Spin backwards/prep
         {
-            //Don't allow simultaneous change indexAngle app of torque except over frames
+            //Don't allow a change of spin direction and application of torque at once, except over frames
             if(currentSpin == lastSpin || lastSpin == SpinDirection_none)
             {
                 frame.AddTorque(changeInAngle * (bike.grounded ? bike.groundedSpinTorqueMultiplier : bike.inAirSpinTorqueMultiplier));        

@@ -61,7 +61,7 @@ public class Touchpad : MonoBehaviour
             // Half the screen-pixel swipe; under 0.5 it stops rotation, e.g. a 0.8 pixel swipe
             // gives 0.4 and stops the bike spinning.
             Vector2 diff = (endTouch - startTouch) * .5f;
-            //0-.5 indexAngle velocity work with the trackball simulatiuon nicely, above that it needs
+            //0-.5 angular velocity work with the trackball simulatiuon nicely, above that it needs
             //to revert to a physical simulation to feel natural
             if(diff.magnitude < .5f)
             {
