@@ -29,7 +29,7 @@ public class Bridge : MonoBehaviour
 
         segment.GetComponent<Rigidbody2D>().isKinematic = isEditor;
 
-        if (TrackManager.currentWorld == 1)
+        if (TrackManager.currentWorld == (int)World.park)
         {
             segment.GetComponent<tk2dSprite>().SetSprite("parkBridgeLink");
         }

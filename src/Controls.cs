@@ -84,8 +84,7 @@ public class Controls : MonoBehaviour
             }
             else
             {
-                Touch t = Input.touches[i];
-                touches[i] = new MouseAsTouch(t);
+                touches[i] = new MouseAsTouch(Input.touches[i]);
             }
         }
 
@@ -175,7 +174,7 @@ public class Controls : MonoBehaviour
                         // TricksPerformed - 1, flags the next unlock, for indices 0 to 3 only.
                         if ((Tricks[trickSequence].Key - 10) == (Settings.Instance.TricksPerformed - 1))
                         {
-                            if ((Tricks[trickSequence].Key - 10) < 4)
+                            if ((Tricks[trickSequence].Key - 10) < Settings.numTricks - 1)
                             {
                                 Settings.Instance.TrickJustUnlocked = true;
                             }

@@ -21,7 +21,7 @@ public class EndOfWorld : MonoBehaviour {
 		sprite.SetSprite(spriteName);
 		
 		// The rate offer appears only after world 1 and only if the user has not rated.
-		if (TrackManager.currentWorld == 1 && !Settings.Instance.UserRated)
+		if (TrackManager.currentWorld == (int)World.park && !Settings.Instance.UserRated)
 		{
 			rateOffer.transform.position = Vector3.zero;
 			rateEnabled = true;

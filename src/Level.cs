@@ -258,7 +258,7 @@ public class Level : MonoBehaviour
 				int zt = 0;
 				// Worlds 1 and 2 have their own zombie lists, and every other world uses the city
 				// list.
-				int[] zombieIds = TrackManager.currentWorld == 1 ? Zombie.ParkZombies : TrackManager.currentWorld == 2 ? Zombie.SpaceZombies : Zombie.CityZombies;
+				int[] zombieIds = TrackManager.currentWorld == (int)World.park ? Zombie.ParkZombies : TrackManager.currentWorld == (int)World.space ? Zombie.SpaceZombies : Zombie.CityZombies;
 				// A missing or non-numeric type picks at random. A number outside the world's list
 				// is wrapped into it with modulo, so a negative number gives a negative index and
 				// throws.
@@ -303,8 +303,8 @@ public class Level : MonoBehaviour
 
 	void SetupBackground(int bgIdx) {
 		// Any world above 2 falls back to index 0 (city) for art and sprite collection.
-		int worldIdx = TrackManager.currentWorld > 2 ? 0 : TrackManager.currentWorld;
-		string worldDesc = worldIdx == 1 ? "park" : (worldIdx == 2 ? "space" : "city");
+		int worldIdx = TrackManager.currentWorld > (int)World.space ? (int)World.city : TrackManager.currentWorld;
+		string worldDesc = worldIdx == (int)World.park ? "park" : (worldIdx == (int)World.space ? "space" : "city");
 		//each of the 9 backgrounds uses a 6 tile sequence
 		int seqOffset=(bgIdx%9)*6;
 		
@@ -326,7 +326,7 @@ public class Level : MonoBehaviour
 				sprite.scale=new Vector3(-sprite.scale.x, sprite.scale.y, sprite.scale.z);
 			}
 			// Space backgrounds are tinted black. The foreground loop below has no tint.
-			if (worldIdx == 2) {
+			if (worldIdx == (int)World.space) {
 				sprite.color = Color.black;
 			}
 		}
@@ -355,7 +355,7 @@ public class Level : MonoBehaviour
 		Vector2 coords = Utils.ToVector2(data[0]);
 		GameObject seeSaw = (GameObject) Instantiate(seeSawPrefab, new Vector3(coords.x,coords.y,0), Quaternion.identity);
 		var hingeJoint = seeSaw.GetComponent<HingeJoint2D>();
-		if (TrackManager.currentWorld == 1) {
+		if (TrackManager.currentWorld == (int)World.park) {
 			seeSaw.GetComponent<tk2dSprite>().SetSprite("seesawPark");
 		}
 		else {

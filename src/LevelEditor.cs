@@ -1147,11 +1147,11 @@ public class LevelEditor : MonoBehaviour
 	private void SetupBackground(int bgIdx)
 	{
 		// World indexes above 2, such as the editor's own world, fall back to the city art.
-		int currentWorld = (TrackManager.currentWorld > 2) ? 0 : TrackManager.currentWorld;
+		int currentWorld = (TrackManager.currentWorld > (int)World.space) ? (int)World.city : TrackManager.currentWorld;
 		
 		string wPrefix = string.Empty;
-		if (currentWorld == 1) { wPrefix = "park"; }
-		else if (currentWorld == 2) { wPrefix = "space"; }
+		if (currentWorld == (int)World.park) { wPrefix = "park"; }
+		else if (currentWorld == (int)World.space) { wPrefix = "space"; }
 		else { wPrefix = "city"; }
 		
 		// Each background uses 8 consecutive entries of the sequence tables, and there are 7 of

@@ -137,7 +137,7 @@ public class Options : MonoBehaviour
 	void ShowSelectedTrick(int trick)
 	{
 		// Five tricks, 0 to 4: -1 wraps to 4 and 5 wraps to 0. Trick 3 shows sprite "tricks/3".
-		selectedTrick = trick < 0 ? 4 : (trick > 4 ? 0 : trick);
+		selectedTrick = trick < 0 ? Settings.numTricks - 1 : (trick >= Settings.numTricks ? 0 : trick);
 		string showTrick = string.Format("tricks/{0}", selectedTrick);
 		trickDisplay.SetSprite(showTrick);
 	}
@@ -145,7 +145,7 @@ public class Options : MonoBehaviour
 	void ShowSelectedRider(int rider)
 	{
 		// Three riders, 0 to 2. Sprite names are 1-based, so rider 0 shows "rider1".
-		selectedRider = rider < 0 ? 2 : (rider >= 3 ? 0 : rider);
+		selectedRider = rider < 0 ? Settings.numRiders - 1 : (rider >= Settings.numRiders ? 0 : rider);
 		string showRider = "rider" + (1 + selectedRider);
 		riderDisplay.SetSprite(showRider);
 	}
@@ -153,7 +153,7 @@ public class Options : MonoBehaviour
 	void ShowSelectedBike(int bike)
 	{
 		// Eight bikes, 0 to 7. An index of 8 wraps to 0, and bike 0 shows "bike1".
-		selectedBike = bike < 0 ? 7 : (bike >= 8 ? 0 : bike);
+		selectedBike = bike < 0 ? Settings.numBikes - 1 : (bike >= Settings.numBikes ? 0 : bike);
 		string showBike = "bike" + (1 + selectedBike);
 		bikeDisplay.SetSprite(showBike);
 	}

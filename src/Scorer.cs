@@ -72,7 +72,7 @@ public class Scorer : MonoBehaviour
             }
 
             //have to do stuff like change the mesh color for story time track
-            Color c = (TrackManager.currentWorld == 0) ? Color.black : Color.white;
+            Color c = (TrackManager.currentWorld == (int)World.city) ? Color.black : Color.white;
             zombieIcon.color = c;
             zombieCountMesh.color = c; 
             timeMesh.color = c; 

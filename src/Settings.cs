@@ -131,13 +131,13 @@ public class Settings
 
 				// Checked once per new completion. At 9, 18 and so on up to 63 the new bike is
 				// selected automatically.
-				BikeJustUnlocked = (NumCompletedTracks%BikeUnlockCycle == 0 && ((NumCompletedTracks/BikeUnlockCycle) <= 7));
+				BikeJustUnlocked = (NumCompletedTracks%BikeUnlockCycle == 0 && ((NumCompletedTracks/BikeUnlockCycle) < numBikes));
 
 				if (BikeJustUnlocked) {
 					SelectedBikeSkin = (NumCompletedTracks/BikeUnlockCycle);
 				}
 
-				RiderJustUnlocked = (NumCompletedTracks%RiderUnlockCycle == 0 && ((NumCompletedTracks/RiderUnlockCycle) <= 2));
+				RiderJustUnlocked = (NumCompletedTracks%RiderUnlockCycle == 0 && ((NumCompletedTracks/RiderUnlockCycle) < numRiders));
 				
 				if (RiderJustUnlocked) {
 					SelectedRiderSkin = (NumCompletedTracks/RiderUnlockCycle);

@@ -117,8 +117,8 @@ public class TrackDownloadCam : MonoBehaviour
 		if(GUI.Button(dlButtonRect, string.Empty, downloadBtnStyle))
 		{
 			StartCoroutine(DownloadFiles());
-			// World 3 is shown after download, per the existing note.
-			TrackManager.currentWorld = 3; // original tracks
+			// The custom world, which holds the downloaded tracks, is shown after download.
+			TrackManager.currentWorld = TrackManager.CustomWorld; // original tracks
 			ScreenLoader.LoadLevel("TrackSelect");
 		}
 	}
@@ -152,7 +152,7 @@ public class TrackDownloadCam : MonoBehaviour
 		{
 			if(lastTouchDown != null)
 			{
-				mouseMove = touches[0].position - ((MouseAsTouch)lastTouchDown).position;
+				mouseMove = touches[0].position - lastTouchDown.Value.position;
 			}
 			else
 			{

@@ -114,7 +114,7 @@ public class TrackManager : MonoBehaviour
 		else
 		{
 			// Any index other than 0 or 1 reads world3.
-			var textAssets = world == 0 ? world1 : (world == 1 ? world2 : world3);
+			var textAssets = world == (int)World.city ? world1 : (world == (int)World.park ? world2 : world3);
 			var ta = new TrackAsset[textAssets.Length];
 			for(int i = 0; i < textAssets.Length; i++)
 			{
@@ -229,7 +229,7 @@ public class TrackManager : MonoBehaviour
 
 	public static bool WorldIsLocked(int world)
 	{
-		if(world == 0 || world == TrackManager.CustomWorld)
+		if(world == (int)World.city || world == TrackManager.CustomWorld)
 			return false;
 
 		int completedInprevWorlds = 0;
@@ -244,7 +244,7 @@ public class TrackManager : MonoBehaviour
 
 	public static bool WorldIsWithheld(int world)
 	{
-		if(world == 0 || world == 1 || world == TrackManager.CustomWorld)
+		if(world == (int)World.city || world == (int)World.park || world == TrackManager.CustomWorld)
 			return false;
 		return false;
 	}

@@ -48,7 +48,7 @@ public class TrackSelectCam : MonoBehaviour
 		scaleFactor = Screen.width/800f;
 		LoadWorld(TrackManager.currentWorld);
 		MusicManager.Instance.PlayAmbience();
-		toolbarImages = new Texture[4];
+		toolbarImages = new Texture[TrackManager.NumWorlds];
 		if(! WPIntegration.Instance.IsProUser)
 			AdSetup();
 	}
@@ -203,7 +203,7 @@ public class TrackSelectCam : MonoBehaviour
 	void DrawToolbar(Rect bannerRect,Rect backRect, Rect toolbarRect, int currentWorld)
 	{
 
-		for(int i =0;i< 4;i++)
+		for(int i =0;i< TrackManager.NumWorlds;i++)
 		{
 			toolbarImages[i] = TrackManager.WorldIsLocked(i) ? locked : sourceToolbarImages[i];
 		}
