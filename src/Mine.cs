@@ -24,13 +24,13 @@ public class Mine : MonoBehaviour
 		explosion.GetComponent<Renderer>().enabled = true;
 		explosion.Play();
 		GetComponent<AudioSource>().PlayEx();
-		Collider2D[] gos = Physics2D.OverlapCircleAll(transform.position, blastRadius);
-		foreach (Collider2D g in gos)
+		Collider2D[] inRange = Physics2D.OverlapCircleAll(transform.position, blastRadius);
+		foreach (Collider2D c in inRange)
 		{
 			// Only colliders with a Rigidbody2D within 8 units get the blast.
-			if (g.GetComponent<Rigidbody2D>() != null)
+			if (c.GetComponent<Rigidbody2D>() != null)
 			{
-				g.GetComponent<Rigidbody2D>().AddExplosionForce(blast, transform.position, blastRadius);
+				c.GetComponent<Rigidbody2D>().AddExplosionForce(blast, transform.position, blastRadius);
 			}
 		}
 		tk2dSprite sp = GetComponent<tk2dSprite>();
