@@ -25,14 +25,14 @@ public class ScoreText : MonoBehaviour
         transform.position = pos;
         this.GetComponent<Rigidbody2D>().velocity = v;
         this.GetComponent<Rigidbody2D>().AddForce(new Vector2(0f, 300f));
-        StartCoroutine(FadeOutAndDestroy());
+        StartCoroutine(FadeOutAndHide());
     }
 
     /// <summary>
     /// After 0.5 s alpha drops 0.03 every 0.025 s, about 34 steps or roughly 0.85 s. It then hides
     /// the popup, restores full alpha and freezes the body ready for reuse.
     /// </summary>
-    private IEnumerator FadeOutAndDestroy()
+    private IEnumerator FadeOutAndHide()
     {
         yield return new WaitForSeconds(0.5f);
         float fade = 1f;
